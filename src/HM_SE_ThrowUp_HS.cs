@@ -7,7 +7,7 @@ using Jotunn.Managers;
 using Jotunn.Utils;
 using System.IO;
 
-using Assembly_Utils;
+using AssemblyUtils;
 
 namespace Assembly_Cynerel
 {

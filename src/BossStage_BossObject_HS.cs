@@ -37,7 +37,7 @@ namespace DalvoRa
 
 				if (!seApplied)
 				{
-					m_statusEffectHash = m_bossStatusEffect.GetHashCode();
+					m_statusEffectHash = m_bossStatusEffect.name.GetStableHashCode();
 					character.GetSEMan().AddStatusEffect(m_statusEffectHash);
 
 					if (tBefore <= 1f) {

@@ -338,7 +338,7 @@ namespace DalvoRa
                             m_icon = m_stageOneIcon;
 
                             // Hashing the status effect from the public variable.
-                            m_statusEffectHash = m_firstStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_firstStatusEffect.name.GetStableHashCode();
                             // Adding the Status Effect.
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
@@ -528,13 +528,13 @@ namespace DalvoRa
                             sStatusEffect = m_firstStatusEffect.name.ToString() ?? "";
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
-                                m_removeStatusEffectHash = m_firstStatusEffect.GetHashCode();
+                                m_removeStatusEffectHash = m_firstStatusEffect.name.GetStableHashCode();
                                 m_character.GetSEMan().RemoveStatusEffect(m_removeStatusEffectHash, false);
                             }
                             // Setting the Status Effect icon.
                             m_icon = m_stageTwoIcon;
                             // Hashing the status effect from the public variable.
-                            m_statusEffectHash = m_secondStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_secondStatusEffect.name.GetStableHashCode();
                             // Adding the Status Effect.
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
@@ -722,13 +722,13 @@ namespace DalvoRa
                             sStatusEffect = m_secondStatusEffect.name.ToString() ?? "";
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
-                                m_removeStatusEffectHash = m_secondStatusEffect.GetHashCode();
+                                m_removeStatusEffectHash = m_secondStatusEffect.name.GetStableHashCode();
                                 m_character.GetSEMan().RemoveStatusEffect(m_removeStatusEffectHash, false);
                             }
                             // Setting the Status Effect icon.
                             m_icon = m_stageThreeIcon;
                             // Hashing the status effect from the public variable.
-                            m_statusEffectHash = m_thirdStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_thirdStatusEffect.name.GetStableHashCode();
                             // Adding the Status Effect.
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
@@ -917,13 +917,13 @@ namespace DalvoRa
                             sStatusEffect = m_thirdStatusEffect.name.ToString() ?? "";
                             if (m_character.GetSEMan().HaveStatusEffect(sStatusEffect))
                             {
-                                m_removeStatusEffectHash = m_thirdStatusEffect.GetHashCode();
+                                m_removeStatusEffectHash = m_thirdStatusEffect.name.GetStableHashCode();
                                 m_character.GetSEMan().RemoveStatusEffect(m_removeStatusEffectHash, false);
                             }
                             // Setting the Status Effect icon.
                             m_icon = m_stageFourIcon;
                             // Hashing the status effect from the public variable.
-                            m_statusEffectHash = m_fourthStatusEffect.GetHashCode();
+                            m_statusEffectHash = m_fourthStatusEffect.name.GetStableHashCode();
                             // Adding the Status Effect.
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 

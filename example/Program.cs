@@ -1,6 +1,7 @@
 // Plays the host's part: builds the stand-in world, loads the mod's assets as the inspector sets them,
 // steps the frame loop and prints what came back. One block a job.
 using System;
+using Assembly_Cynerel;
 using DalvoRa;
 using UnityEngine;
 
@@ -10,6 +11,13 @@ internal static class Program
     {
         HealthOverTime();
         BossStages();
+        DamageOverTime();
+        Infection();
+        Curse();
+        Sunder();
+        ThrowUp();
+        InjuryStacker();
+        StaminaAndEitrOverTime();
     }
 
     private static void Title(string title) => Console.WriteLine($"\n== {title} ==");
@@ -149,5 +157,238 @@ internal static class Program
             + $"CharacterTimedDestruction on boss {(bool)boss.GetComponent<CharacterTimedDestruction>()}, adds left {UnityEngine.Object.FindObjectsOfType<BossStage_Object_HS>().Length}");
         Engine.Run(61f, 1f);
         Console.WriteLine($"61 s later: boss exists {(bool)boss}");
+    }
+
+    private static HitData.DamageTypes Blunt(float damage) => new HitData.DamageTypes { m_blunt = damage };
+
+    private static void DamageOverTime()
+    {
+        Title("SE_DoT_HS");
+        World.Create();
+        World.Register<StatusEffect>("SE_Warded");
+        var dot = World.Register<SE_DoT_HS>("SE_Bleeding", se =>
+        {
+            se.m_ttl = 5f;
+            se.m_hitChance = 100;
+            se.m_damagePerTick = Blunt(5f);
+            se.m_tickDamagePerLevel = Blunt(1f);
+            se.m_canBeBlocked = true;
+            se.m_immunityStatusEffect = "SE_Warded";
+            se.m_immunitymessage = "You are warded";
+            se.m_enableLifeDrain = true;
+            se.m_percentOfDamage = 50f;
+            se.m_enableLogging = false;
+        });
+        var wolf = World.Spawn<Humanoid>("Wolf");
+        World.Add(wolf, dot);
+        Engine.Run(5.5f);
+        Console.WriteLine($"wolf after 5.5s of {dot.name}: health {wolf.GetHealth():F2}, still bleeding {wolf.GetSEMan().HaveStatusEffect(dot.name)}");
+
+        World.Player.m_blocking = true;
+        Console.WriteLine($"blocking player: added {(bool)World.Add(World.Player, dot)}");
+        World.Player.m_blocking = false;
+        World.Add(World.Player, World.Register<StatusEffect>("SE_Warded"));
+        Console.WriteLine($"warded player: added {(bool)World.Add(World.Player, dot)}, told '{World.Messages()}'");
+
+        var bleeding = World.Spawn<Humanoid>("Boar");
+        World.Add(bleeding, dot);
+        var attacker = World.Spawn<Humanoid>("Troll");
+        attacker.SetHealth(50f);
+        var hit = new HitData { m_damage = Blunt(20f) };
+        hit.SetAttacker(attacker);
+        bleeding.Damage(hit);
+        Console.WriteLine($"troll hits the bleeding boar for 20: boar health {bleeding.GetHealth():F2}, troll healed to {attacker.GetHealth():F2}");
+        Console.WriteLine(dot.GetTooltipString());
+    }
+
+    private static void Infection()
+    {
+        Title("SE_Infection_HS");
+        World.Create();
+        var infection = World.Register<SE_Infection_HS>("SE_Rot", se =>
+        {
+            se.m_ttl = 6f;
+            se.m_hitChance = 100;
+            se.m_attackersSkill = Skills.SkillType.Knives;
+            se.m_damagePerTick = Blunt(2f);
+            se.m_tickDamagePerLevel = Blunt(1f);
+            se.m_tickInterval = 2f;
+            se.m_healthRegenMultiplier = 0.5f;
+            se.m_staminaRegenMultiplier = 1.5f;
+            se.m_speedModifier = -0.2f;
+            se.m_jumpModifier = new Vector3(0f, -0.5f, 0f);
+            se.m_modifyAttackSkill = Skills.SkillType.All;
+            se.m_attackDamageModifier = 0.8f;
+            se.m_damageMods.Add(new HitData.DamageModPair { m_type = HitData.DamageType.Poison, m_modifier = HitData.DamageModifier.Weak });
+            se.m_enableLogging = false;
+        });
+        var attacker = World.Spawn<Player>("Rogue");
+        attacker.m_skillLevels[Skills.SkillType.Knives] = 10f;
+        var deer = World.Spawn<Humanoid>("Deer");
+        World.Add(deer, infection).SetAttacker(attacker);
+        Engine.Run(6.5f);
+        Console.WriteLine($"deer infected by a knives-10 rogue, after 6.5s: health {deer.GetHealth():F2}");
+
+        World.Add(World.Player, infection).SetAttacker(attacker);
+        var seman = World.Player.GetSEMan();
+        float health = 1f, stamina = 1f, speed = 5f;
+        var jump = new Vector3(0f, 10f, 0f);
+        var mods = new HitData.DamageModifiers();
+        var attack = new HitData { m_damage = Blunt(10f) };
+        seman.ModifyHealthRegen(ref health);
+        seman.ModifyStaminaRegen(ref stamina);
+        seman.ModifySpeed(5f, ref speed);
+        seman.ModifyJump(jump, ref jump);
+        seman.ModifyDamageMods(ref mods);
+        seman.ModifyAttack(Skills.SkillType.Swords, ref attack);
+        Console.WriteLine($"infected player: health regen x{health}, stamina regen x{stamina}, speed {speed}, jump {jump}, poison {mods.m_poison}, sword hit {attack.GetTotalDamage()}");
+        Console.WriteLine(infection.GetTooltipString());
+    }
+
+    private static void Curse()
+    {
+        Title("SE_Curse_HS");
+        World.Create();
+        ZoneSystem.instance.m_groundHeight = 1f;
+        var ghost = new GameObject("Ghost");
+        ghost.AddComponent<MonsterAI>();
+        var wisp = new GameObject("Wisp");
+        wisp.AddComponent<Rigidbody>();
+        wisp.AddComponent<Projectile>();
+        var curse = World.Register<SE_Curse_HS>("SE_Cursed", se =>
+        {
+            se.m_ttl = 13f;
+            se.m_damagePerTick = Blunt(10f);
+            se.m_tickDamagePerLevel = Blunt(5f);
+            se.m_itemLevel = 2;
+            se.m_levelDamageModifier = 1f;
+            se.m_speedModifier = -0.3f;
+            se.m_canHauntCharacter = true;
+            se.m_hauntedAudioClips = new[] { new AudioClip { name = "whisper" }, new AudioClip { name = "scream" } };
+            se.m_hauntedObjects = new[] { ghost, wisp };
+            se.m_snapToTerrain = true;
+            se.m_alertSpawnedCreatures = true;
+            se.m_randomStartMovement = true;
+            se.m_rotateAroundCharacter = true;
+            se.m_rotationDegreesPerSecond = 45;
+            se.m_spawnEffect.m_effectPrefabs = new[] { new GameObject("vfx_haunt") };
+            se.m_enableLogging = false;
+        });
+        World.Add(World.Player, curse);
+        Engine.Run(13.5f);
+        Console.WriteLine($"player after 13.5s cursed: health {World.Player.GetHealth():F2}");
+        foreach (var played in AudioSource.s_played) Console.WriteLine($"  played {played.clip.name} at {played.point} volume {played.volume}");
+        foreach (var spawned in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            if (!spawned.gameObject.name.EndsWith("(Clone)")) continue;
+            var ai = spawned.GetComponent<MonsterAI>();
+            var projectile = spawned.GetComponent<Projectile>();
+            Console.WriteLine($"  spawned {spawned.gameObject.name} at {spawned.position}"
+                + (ai ? $", alerted {ai.m_alerted}" : "") + (projectile ? $", owner {projectile.m_owner.m_name}, velocity {spawned.GetComponent<Rigidbody>().velocity}" : ""));
+        }
+        float speed = 5f;
+        World.Player.m_swimming = true;
+        World.Add(World.Player, curse);
+        World.Player.GetSEMan().ModifySpeed(5f, ref speed);
+        Console.WriteLine($"cursed while swimming: speed 5 -> {speed}");
+        Console.WriteLine(curse.GetTooltipString());
+    }
+
+    private static void Sunder()
+    {
+        Title("SE_Sundered_HS");
+        World.Create();
+        var sunder = World.Register<SE_Sundered_HS>("SE_Sundered", se =>
+        {
+            se.m_ttl = 5f;
+            se.m_hitChance = 100;
+            se.m_initialDamage = Blunt(10f);
+            se.m_damagePerLevel = Blunt(2f);
+            se.m_armourReductionAmountPerLevel = 1;
+            se.m_itemLevel = 3;
+        });
+        World.Add(World.Player, sunder);
+        Engine.Run(3f);
+        Console.WriteLine($"player sundered at item level 3: health {World.Player.GetHealth():F2} after 3s (one hit)");
+        var blocker = World.Spawn<Humanoid>("Blocker");
+        blocker.m_blocking = true;
+        Console.WriteLine($"blocking character: added {(bool)World.Add(blocker, sunder)}");
+    }
+
+    private static void ThrowUp()
+    {
+        Title("SE_ThrowUp_HS");
+        World.Create();
+        var puke = new GameObject("vfx_puke");
+        var throwUp = World.Register<SE_ThrowUp_HS>("SE_ThrowUp", se =>
+        {
+            se.m_ttl = 3.5f;
+            se.m_pukeInterval = 1f;
+            se.m_damagePerTick = Blunt(2f);
+            se.m_tickDamagePerLevel = Blunt(1f);
+            se.m_damageModifier = 1f;
+            se.m_pukeEffects.m_effectPrefabs = new[] { puke };
+        });
+        World.Player.m_foods.AddRange(new[] { "Cooked meat", "Honey" });
+        World.Add(World.Player, throwUp);
+        Engine.Run(4f);
+        Console.WriteLine($"player after 4s: foods left {World.Player.m_foods.Count}, health {World.Player.GetHealth():F2}, "
+            + $"puke effects {Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.gameObject.name == "vfx_puke(Clone)").Length}");
+    }
+
+    private static void InjuryStacker()
+    {
+        Title("SE_InjuryStacker_HS");
+        World.Create();
+        var names = new[] { "SE_MinorInjury", "SE_Injury", "SE_MajorInjury", "SE_CriticalInjury", "SE_Dying", "SE_Death" };
+        foreach (var name in names) World.Register<StatusEffect>(name, se => se.m_ttl = 1.5f);
+        var stacker = World.Register<SE_InjuryStacker_HS>("SE_InjuryStacker", se =>
+        {
+            se.m_hitChance = 100;
+            se.m_minorInjuryEffect = names[0];
+            se.m_injuryEffect = names[1];
+            se.m_majorInjuryEffect = names[2];
+            se.m_criticalInjuryEffect = names[3];
+            se.m_dyingInjuryEffect = names[4];
+            se.m_deathEffect = names[5];
+        });
+        World.Add(World.Player, stacker);
+        foreach (var start in names)
+        {
+            foreach (var se in World.Player.GetSEMan().GetStatusEffects().ToArray())
+                if (se != World.Player.GetSEMan().GetStatusEffects()[0]) World.Player.GetSEMan().RemoveStatusEffect(se.name.GetStableHashCode());
+            if (start != names[0]) World.Player.GetSEMan().AddStatusEffect(start.GetStableHashCode());
+            Engine.Step(0.1f);
+            var now = Array.FindAll(names, n => World.Player.GetSEMan().HaveStatusEffect(n));
+            Console.WriteLine($"with {(start == names[0] ? "no injury" : start)}: one update leaves {string.Join(", ", now)}");
+        }
+    }
+
+    private static void StaminaAndEitrOverTime()
+    {
+        Title("SE_SoT_HS, SE_EoT_HS");
+        World.Create();
+        var sot = World.Register<SE_SoT_HS>("SE_SoT", se => { se.m_ttl = 20f; se.m_skill = Skills.SkillType.Run; });
+        var eot = World.Register<SE_EoT_HS>("SE_EoT", se => { se.m_ttl = 20f; se.m_skill = Skills.SkillType.ElementalMagic; se.m_useAmountsAsPercent = true; });
+        var player = World.Player;
+        player.m_skillLevels[Skills.SkillType.Run] = 20f;
+        player.m_skillLevels[Skills.SkillType.ElementalMagic] = 40f;
+        player.m_maxEitr = 200f;
+        player.AddStamina(-80f);
+        player.AddEitr(-190f);
+        var activeSot = World.Add(player, sot);
+        var activeEot = World.Add(player, eot);
+        Engine.Run(20.5f);
+        Console.WriteLine($"player after 20.5s: stamina {player.GetStamina():F2} (from 20), eitr {player.GetEitr():F2} (from 10)");
+        Console.WriteLine(activeSot.GetTooltipString());
+        Console.WriteLine(activeEot.GetTooltipString());
+        var boss = World.Spawn<Humanoid>("Boss");
+        boss.m_boss = true;
+        boss.SetLevel(2);
+        boss.AddStamina(-100f);
+        World.Register<SE_SoT_HS>("SE_SoT_Boss", se => { se.m_ttl = 20f; se.m_isBoss = true; });
+        World.Add(boss, ObjectDB.instance.GetStatusEffect("SE_SoT_Boss".GetStableHashCode()));
+        Engine.Run(20.5f);
+        Console.WriteLine($"two-level boss (m_isBoss) after 20.5s: stamina {boss.GetStamina():F2} (from 0)");
     }
 }

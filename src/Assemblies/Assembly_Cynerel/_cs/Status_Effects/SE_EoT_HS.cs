@@ -92,7 +92,7 @@ namespace DalvoRa
               m_characterLevel = m_attacker.GetLevel();
           }
           if(m_character as Player) characterLevel = m_characterLevel;
-          if(m_isBoss) characterLevel = m_characterLevel * m_bossExtraLevelsPerStar;
+          else if(m_isBoss) characterLevel = m_characterLevel * m_bossExtraLevelsPerStar;
           else characterLevel = m_characterLevel * m_creatureExtraLevelsPerStar;
           if(characterLevel <= 0) characterLevel = 1;
         }

@@ -18,6 +18,9 @@ internal static class Program
         ThrowUp();
         InjuryStacker();
         StaminaAndEitrOverTime();
+        Passive();
+        Tradeskill();
+        Diving();
     }
 
     private static void Title(string title) => Console.WriteLine($"\n== {title} ==");
@@ -390,5 +393,144 @@ internal static class Program
         World.Add(boss, ObjectDB.instance.GetStatusEffect("SE_SoT_Boss".GetStableHashCode()));
         Engine.Run(20.5f);
         Console.WriteLine($"two-level boss (m_isBoss) after 20.5s: stamina {boss.GetStamina():F2} (from 0)");
+    }
+
+    private static void Passive()
+    {
+        Title("SE_Passive_HS");
+        World.Create();
+        var blessing = World.Register<StatusEffect>("SE_Blessing", se => { se.m_name = "Blessing"; se.m_ttl = 30f; });
+        var thorns = World.Register<StatusEffect>("SE_Thorns", se => { se.m_name = "Thorns"; se.m_ttl = 30f; });
+        var passive = World.Register<SE_Passive_HS>("SE_Passive", se =>
+        {
+            se.m_regenOverTimeInterval = 2f;
+            se.m_healthRegenOverTime = 5f;
+            se.m_staminaRegenOverTime = 4f;
+            se.m_eitrRegenOverTime = 3f;
+            se.m_bonusEffect = blessing;
+            se.m_bonusHitChance = 100;
+            se.m_tryApplyBonusInterval = 5;
+            se.m_bonusMessage = "The gods favour you";
+            se.m_attackerOnDamagedEffect = thorns;
+            se.m_onDamageHitChance = 100;
+            se.m_onDamagedDamageModifier = 0.5f;
+            se.m_additonalCarryWeight = 50f;
+            se.m_modifyAttackSkill = Skills.SkillType.Swords;
+            se.m_attackDamageModifier = 1.2f;
+            se.m_raiseSkill = Skills.SkillType.All;
+            se.m_raiseSkillModifier = 0.5f;
+            se.m_skillLevel = Skills.SkillType.Swords;
+            se.m_skillLevelModifier = 10f;
+            se.m_noiseModifier = -0.5f;
+            se.m_stealthModifier = 0.25f;
+            se.m_speedModifier = 0.1f;
+            se.m_jumpModifier = new Vector3(0f, 0.2f, 0f);
+            se.m_damageMods.Add(new HitData.DamageModPair { m_type = HitData.DamageType.Frost, m_modifier = HitData.DamageModifier.Resistant });
+            se.m_displayBonusTooltip = true;
+        });
+        var player = World.Player;
+        player.SetHealth(50f);
+        player.AddStamina(-50f);
+        player.AddEitr(-50f);
+        World.Add(player, passive);
+        Console.WriteLine($"added twice: {(bool)World.Add(player, passive)}");
+        Engine.Run(6f);
+        Console.WriteLine($"player after 6s: health {player.GetHealth()}, stamina {player.GetStamina()}, eitr {player.GetEitr()}, blessed {player.GetSEMan().HaveStatusEffect(blessing.name)}, messages '{World.Messages()}'");
+        var wolf = World.Spawn<Humanoid>("Wolf");
+        var bite = new HitData { m_damage = new HitData.DamageTypes { m_slash = 20f } };
+        bite.SetAttacker(wolf);
+        player.Damage(bite);
+        Console.WriteLine($"wolf bites for 20: player health {player.GetHealth()}, wolf has thorns {wolf.GetSEMan().HaveStatusEffect(thorns.name)}");
+        var seman = player.GetSEMan();
+        float carry = 300f, raise = 1f, swords = 20f, noise = 10f, stealth = 10f, speed = 5f;
+        var jump = new Vector3(0f, 10f, 0f);
+        var mods = new HitData.DamageModifiers();
+        var swing = new HitData { m_damage = new HitData.DamageTypes { m_slash = 10f } };
+        seman.ModifyMaxCarryWeight(300f, ref carry);
+        seman.ModifyRaiseSkill(Skills.SkillType.Bows, ref raise);
+        seman.ModifySkillLevel(Skills.SkillType.Swords, ref swords);
+        seman.ModifyNoise(10f, ref noise);
+        seman.ModifyStealth(10f, ref stealth);
+        seman.ModifySpeed(5f, ref speed);
+        seman.ModifyJump(jump, ref jump);
+        seman.ModifyDamageMods(ref mods);
+        seman.ModifyAttack(Skills.SkillType.Swords, ref swing);
+        Console.WriteLine($"carry {carry}, raise skill x{raise}, swords {swords}, noise {noise}, stealth {stealth}, speed {speed}, jump {jump}, frost {mods.m_frost}, sword swing {swing.GetTotalDamage()}");
+        Console.WriteLine(passive.GetTooltipString());
+    }
+
+    private static void Tradeskill()
+    {
+        Title("SE_Tradeskill_HS");
+        World.Create();
+        var boon = World.Register<StatusEffect>("SE_GatherBoon", se => { se.m_name = "Gatherer's boon"; se.m_ttl = 60f; });
+        ItemDrop Item(string name)
+        {
+            var item = new GameObject(name).AddComponent<ItemDrop>();
+            item.m_itemData.m_shared.m_name = "$item_" + name.ToLower();
+            return item;
+        }
+        var tradeskill = World.Register<SE_Tradeskill_HS>("SE_Woodcutting", se =>
+        {
+            se.m_ttl = 3f;
+            se.m_tradeSkill = Skills.SkillType.WoodCutting;
+            se.m_boonEffect = boon;
+            se.m_boonMessage = "Boon: ";
+            se.m_boonFX.m_effectPrefabs = new[] { new GameObject("vfx_boon") };
+            se.m_enableRareDrops = true;
+            se.m_useSkillLevelForDropChance = true;
+            se.m_dropSpawnMessage = "Rare find: ";
+            se.m_dropSpawnEffects.m_effectPrefabs = new[] { new GameObject("vfx_drop") };
+            se.m_uncommonDropList = new[] { Item("FineWood") };
+            se.m_rareDropList = new[] { Item("RoundLog") };
+            se.m_epicDropList = new[] { Item("YggdrasilWood") };
+            se.m_legendaryDropList = new[] { Item("AncientBark"), Item("Heartwood") };
+        });
+        var player = World.Player;
+        player.m_skillLevels[Skills.SkillType.WoodCutting] = 100f;
+        World.Add(player, tradeskill);
+        Engine.Run(3.5f);
+        Console.WriteLine($"woodcutting 100, after the effect ends: boon active {player.GetSEMan().HaveStatusEffect(boon.name)}, messages '{World.Messages()}'");
+        foreach (var spawned in UnityEngine.Object.FindObjectsOfType<Transform>())
+            if (spawned.gameObject.name.EndsWith("(Clone)")) Console.WriteLine($"  spawned {spawned.gameObject.name} at {spawned.position}");
+        var creature = World.Spawn<Humanoid>("Greyling");
+        World.Add(creature, tradeskill);
+        Engine.Run(3.5f);
+        Console.WriteLine($"on a creature: boon {creature.GetSEMan().HaveStatusEffect(boon.name)}");
+    }
+
+    private static void Diving()
+    {
+        Title("SE_Diving_HS (DalvoRa and Assembly_Cynerel)");
+        foreach (var jalvito in new[] { false, true })
+        {
+            World.Create();
+            var camera = Camera.main.GetComponent<GameCamera>();
+            StatusEffect dive = jalvito
+                ? World.Register<Assembly_Cynerel.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = -0.5f; })
+                : World.Register<DalvoRa.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = -0.5f; });
+            Console.WriteLine($"{dive.GetType().FullName}:");
+            var player = World.Player;
+            World.Add(player, dive);
+            foreach (var at in new[] { 1f, 31f, 42f, 101f })
+            {
+                Engine.Run(at - Time.time);
+                Console.WriteLine($"  at {at}s: can swim {player.m_canSwim}, camera water distance {camera.m_minWaterDistance}, diving {player.GetSEMan().HaveStatusEffect(dive.name)}");
+            }
+            World.Add(player, dive);
+            var fall = 10f;
+            var velocity = new Vector3(0f, -5f, 0f);
+            player.GetSEMan().ModifyFallDamage(10f, ref fall);
+            player.GetSEMan().ModifyWalkVelocity(ref velocity);
+            Console.WriteLine($"  fall damage 10 -> {fall}, sinking velocity -5 -> {velocity.y}");
+            if (jalvito)
+            {
+                var fish = World.Spawn<Humanoid>("Serpent");
+                player.m_canSwim = true;
+                World.Add(fish, dive);
+                Engine.Run(1f);
+                Console.WriteLine($"  on a serpent: local player can swim {player.m_canSwim}");
+            }
+        }
     }
 }

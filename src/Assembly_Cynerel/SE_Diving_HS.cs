@@ -75,6 +75,13 @@ public class SE_Diving_HS : StatusEffect
             m_sinkDamageModifier = damageReduction;
             speedModifier = m_movementSpeedModifier + 0.005f * skillLevel;
         }
+        else
+        {
+            diveTime = m_diveDuration;
+            sinkSpeed = m_dropSpeed;
+            damageReduction = m_sinkDamageModifier;
+            speedModifier = m_movementSpeedModifier;
+        }
         Player.m_localPlayer.m_canSwim = false;
         Camera.main.GetComponent<GameCamera>().m_minWaterDistance = m_waterDistance;
         onSurface = false;

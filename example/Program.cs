@@ -21,6 +21,7 @@ internal static class Program
         Passive();
         Tradeskill();
         Diving();
+        Components();
     }
 
     private static void Title(string title) => Console.WriteLine($"\n== {title} ==");
@@ -532,5 +533,69 @@ internal static class Program
                 Console.WriteLine($"  on a serpent: local player can swim {player.m_canSwim}");
             }
         }
+    }
+
+    private static void Components()
+    {
+        Title("GFXRotation_HS, Rotator_HS");
+        World.Create();
+        foreach (var space in new[] { GFXRotation_HS.spaceEnum.Local, GFXRotation_HS.spaceEnum.World })
+        {
+            var crystal = new GameObject("Crystal_" + space);
+            crystal.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+            var gfx = crystal.AddComponent<GFXRotation_HS>();
+            gfx.rotateSpace = space;
+            gfx.rotateVector = new Vector3(45f, 0f, 0f);
+        }
+        var wheel = new GameObject("Wheel").AddComponent<Rotator_HS>();
+        wheel.y = 1f;
+        Engine.Run(2f);
+        foreach (var gfx in UnityEngine.Object.FindObjectsOfType<GFXRotation_HS>())
+            Console.WriteLine($"{gfx.gameObject.name} (yawed 90, turning 45/s about x) after 2s: up {gfx.transform.up}");
+        Console.WriteLine($"Rotator_HS (y 1 every 0.0167s) after 2s: localEulerAngles {wheel.transform.localEulerAngles}");
+        wheel.enabled = false;
+        Engine.Run(2f);
+        Console.WriteLine($"Rotator_HS disabled, 2s later: localEulerAngles {wheel.transform.localEulerAngles}");
+
+        Title("RandomSpawner_HS");
+        World.Create(3);
+        var wolf = new GameObject("Wolf");
+        wolf.AddComponent<Humanoid>();
+        wolf.AddComponent<MonsterAI>();
+        var sword = new GameObject("SwordIron");
+        sword.AddComponent<ItemDrop>();
+        var camp = new GameObject("Camp");
+        camp.AddComponent<ZNetView>();
+        foreach (var (name, prefab) in new[] { ("WolfDen", wolf), ("WeaponRack", sword) })
+        {
+            var spawnerObject = new GameObject(name);
+            spawnerObject.transform.SetParent(camp.transform);
+            spawnerObject.transform.position = new Vector3(10f, 0f, 4f);
+            spawnerObject.transform.rotation = Quaternion.Euler(0f, 30f, 0f);
+            var spawner = spawnerObject.AddComponent<RandomSpawner_HS>();
+            spawner.m_prefabList = new[] { prefab };
+            spawner.m_setPatrolSpawnPoint = true;
+            spawner.m_levelupChance = 50f;
+        }
+        Engine.Run(0.5f);
+        Console.WriteLine($"after 0.5s: spawned {Array.FindAll(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.gameObject.name.EndsWith("(Clone)")).Length} objects");
+        Engine.Run(1f);
+        foreach (var spawned in UnityEngine.Object.FindObjectsOfType<Transform>())
+        {
+            if (!spawned.gameObject.name.EndsWith("(Clone)")) continue;
+            var character = spawned.GetComponent<Character>();
+            var ai = spawned.GetComponent<MonsterAI>();
+            var item = spawned.GetComponent<ItemDrop>();
+            Console.WriteLine($"  spawned {spawned.gameObject.name} at {spawned.position} facing {spawned.rotation.eulerAngles}"
+                + (character ? $", level {character.GetLevel()}, patrol point {ai.m_patrolPoint}" : $", quality {item.m_itemData.m_quality}"));
+        }
+        Console.WriteLine($"ZDO flags: WolfDen {camp.GetComponent<ZNetView>().GetZDO().GetBool("RandomSpawner_HS_WolfDen")}, WeaponRack {camp.GetComponent<ZNetView>().GetZDO().GetBool("RandomSpawner_HS_WeaponRack")}");
+        var reloaded = new GameObject("WolfDen");
+        reloaded.transform.SetParent(camp.transform);
+        reloaded.AddComponent<RandomSpawner_HS>().m_prefabList = new[] { wolf };
+        var lonely = new GameObject("LonelySpawner").AddComponent<RandomSpawner_HS>();
+        lonely.m_prefabList = new[] { wolf };
+        Engine.Run(2f);
+        Console.WriteLine($"a reloaded WolfDen and a spawner without ZNetView, 2s later: wolves {UnityEngine.Object.FindObjectsOfType<Humanoid>().Length - 2} (still one)");
     }
 }

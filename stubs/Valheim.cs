@@ -35,7 +35,6 @@ public class StatusEffect : ScriptableObject
 
     public StatusEffect Clone() => (StatusEffect)MemberwiseClone();
     public void ResetTime() => m_time = 0f;
-    public float GetRemaningTime() => m_ttl - m_time;
 
     public virtual bool CanAdd(Character character) => true;
     public virtual void Setup(Character character) => m_character = character;

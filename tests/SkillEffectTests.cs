@@ -199,16 +199,21 @@ public class SkillEffectTests
     private static (bool canSwim, float waterDistance) PlayerAndCamera() =>
         (World.Player.m_canSwim, Camera.main.GetComponent<GameCamera>().m_minWaterDistance);
 
-    [Fact]
-    public void DivingTakesThePlayerUnderForItsDiveTimeThenSurfacesAndDivesAgain()
+    private static void DivesThirtySecondsThenSurfacesForTen()
     {
-        World.Add(World.Player, Dive<DalvoRa.SE_Diving_HS>(se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; }));
         Engine.Run(29f);
         Assert.Equal((false, -45f), PlayerAndCamera());
         Engine.Run(2f);
         Assert.Equal((true, 0.3f), PlayerAndCamera());
         Engine.Run(11f);
         Assert.Equal((false, -45f), PlayerAndCamera());
+    }
+
+    [Fact]
+    public void DivingTakesThePlayerUnderForItsDiveTimeThenSurfacesAndDivesAgain()
+    {
+        World.Add(World.Player, Dive<DalvoRa.SE_Diving_HS>(se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; }));
+        DivesThirtySecondsThenSurfacesForTen();
         Engine.Run(60f);
         Assert.Empty(World.Player.GetSEMan().GetStatusEffects());
         Assert.Equal((true, 0.3f), PlayerAndCamera());
@@ -242,12 +247,7 @@ public class SkillEffectTests
         Assert.Equal((true, 0.3f), PlayerAndCamera());
 
         World.Add(World.Player, dive);
-        Engine.Run(29f);
-        Assert.Equal((false, -45f), PlayerAndCamera());
-        Engine.Run(2f);
-        Assert.Equal((true, 0.3f), PlayerAndCamera());
-        Engine.Run(11f);
-        Assert.Equal((false, -45f), PlayerAndCamera());
+        DivesThirtySecondsThenSurfacesForTen();
         World.Player.GetSEMan().RemoveStatusEffect("SE_Diving".GetStableHashCode());
         Assert.Equal((true, 0.3f), PlayerAndCamera());
     }

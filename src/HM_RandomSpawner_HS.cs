@@ -38,7 +38,7 @@ namespace Assembly_Cynerel
                 ZLog.LogWarning("RandomSpawner_HS cant find netview " + gameObject.name);
                 return;
             }
-            Invoke(nameof(DoSpawn), 1f);
+            InvokeRepeating(nameof(DoSpawn), 1f, 1f);
         }
 
         private void DoSpawn()

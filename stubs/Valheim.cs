@@ -369,16 +369,18 @@ public class BaseAI : MonoBehaviour
 
 public class MonsterAI : BaseAI { }
 
-// Both destroy their object after the timeout, started when the component starts with m_triggerOnAwake set.
+// Both destroy their object after the timeout, started by Trigger, or in Awake when m_triggerOnAwake is set.
 public class TimedDestruction : MonoBehaviour
 {
     public float m_timeout = 1f;
     public bool m_triggerOnAwake;
 
-    private void Start()
+    private void Awake()
     {
-        if (m_triggerOnAwake) Invoke(nameof(DestroyNow), m_timeout);
+        if (m_triggerOnAwake) Trigger();
     }
+
+    public void Trigger() => Invoke(nameof(DestroyNow), m_timeout);
 
     private void DestroyNow() => Destroy(gameObject);
 }
@@ -389,10 +391,12 @@ public class CharacterTimedDestruction : MonoBehaviour
     public float m_timeoutMax = 1f;
     public bool m_triggerOnAwake;
 
-    private void Start()
+    private void Awake()
     {
-        if (m_triggerOnAwake) Invoke(nameof(DestroyNow), Random.Range(m_timeoutMin, m_timeoutMax));
+        if (m_triggerOnAwake) Trigger();
     }
+
+    public void Trigger() => Invoke(nameof(DestroyNow), Random.Range(m_timeoutMin, m_timeoutMax));
 
     private void DestroyNow() => Destroy(gameObject);
 }

@@ -136,6 +136,9 @@ public class BossStageTests
         boss.SetHealth(199f);
         Engine.Run(1.5f);
         Assert.Equal("SE_Stage4", ActiveStage(boss));
+        // The adds go a minute after they came.
+        Engine.Run(61f, 1f);
+        Assert.Empty(Object.FindObjectsOfType<BossStage_Object_HS>());
     }
 
     [Fact]

@@ -343,14 +343,14 @@ namespace DalvoRa
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
                             // Force power needs to be set once.
-                            iForcePowerFirstEffect = UnityEngine.Random.Range(m_firstBossEffectForcePowerMin, m_firstBossEffectForcePowerMax);
+                            iForcePowerFirstEffect = UnityEngine.Random.Range(m_firstBossEffectForcePowerMin, m_firstBossEffectForcePowerMax + 1);
 
                             // Monster/Creature wave.
                             if (m_enableFirstWave)
                             {
                                 //---------------------------------------------------------------------------------
                                 // Monster/Creature wave code. Start.
-                                int iWaveAmount = UnityEngine.Random.Range(m_firstWaveMinToSpawn, m_firstWaveMaxToSpawn);
+                                int iWaveAmount = UnityEngine.Random.Range(m_firstWaveMinToSpawn, m_firstWaveMaxToSpawn + 1);
 
                                 for (int iWave = 0; iWave < iWaveAmount; iWave++)
                                 {
@@ -386,13 +386,13 @@ namespace DalvoRa
                                             gameObjectCreature.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectCreature.AddComponent(typeof(TimedDestruction));
                                             gameObjectCreature.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectCreature.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -425,7 +425,7 @@ namespace DalvoRa
                             // Boss Effect code. Start.
                             if (m_enableFirstBossEffect)
                             {
-                                int iBossEffectAmount = UnityEngine.Random.Range(m_firstBossEffectMinAmount, m_firstBossEffectMaxAmount);
+                                int iBossEffectAmount = UnityEngine.Random.Range(m_firstBossEffectMinAmount, m_firstBossEffectMaxAmount + 1);
 
                                 for (int iWave = 0; iWave < iBossEffectAmount; iWave++)
                                 {
@@ -465,13 +465,13 @@ namespace DalvoRa
                                             gameObjectBossEffect.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectBossEffect.AddComponent(typeof(TimedDestruction));
                                             gameObjectBossEffect.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectBossEffect.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -539,14 +539,14 @@ namespace DalvoRa
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
                             // Force power needs to be set once.
-                            iForcePowerSecondEffect = UnityEngine.Random.Range(m_secondBossEffectForcePowerMin, m_secondBossEffectForcePowerMax);
+                            iForcePowerSecondEffect = UnityEngine.Random.Range(m_secondBossEffectForcePowerMin, m_secondBossEffectForcePowerMax + 1);
 
                             // Monster/Creature wave.
                             if (m_enableSecondWave)
                             {
                                 //---------------------------------------------------------------------------------
                                 // Monster/Creature wave code. Start.
-                                int iWaveAmount = UnityEngine.Random.Range(m_secondWaveMinToSpawn, m_secondWaveMaxToSpawn);
+                                int iWaveAmount = UnityEngine.Random.Range(m_secondWaveMinToSpawn, m_secondWaveMaxToSpawn + 1);
 
                                 for (int iWave = 0; iWave < iWaveAmount; iWave++)
                                 {
@@ -582,13 +582,13 @@ namespace DalvoRa
                                             gameObjectCreature.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectCreature.AddComponent(typeof(TimedDestruction));
                                             gameObjectCreature.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectCreature.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -622,7 +622,7 @@ namespace DalvoRa
                             // Boss Effect code. Start.
                             if (m_enableSecondBossEffect)
                             {
-                                int iBossEffectAmount = UnityEngine.Random.Range(m_secondBossEffectMinAmount, m_secondBossEffectMaxAmount);
+                                int iBossEffectAmount = UnityEngine.Random.Range(m_secondBossEffectMinAmount, m_secondBossEffectMaxAmount + 1);
 
                                 for (int iWave = 0; iWave < iBossEffectAmount; iWave++)
                                 {
@@ -661,13 +661,13 @@ namespace DalvoRa
                                             gameObjectBossEffect.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectBossEffect.AddComponent(typeof(TimedDestruction));
                                             gameObjectBossEffect.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectBossEffect.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -733,14 +733,14 @@ namespace DalvoRa
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
                             // Force power needs to be set once.
-                            iForcePowerThirdEffect = UnityEngine.Random.Range(m_thirdBossEffectForcePowerMin, m_thirdBossEffectForcePowerMax);
+                            iForcePowerThirdEffect = UnityEngine.Random.Range(m_thirdBossEffectForcePowerMin, m_thirdBossEffectForcePowerMax + 1);
 
                             // Monster/Creature wave.
                             if (m_enableThirdWave)
                             {
                                 //---------------------------------------------------------------------------------
                                 // Monster/Creature wave code. Start.
-                                int iWaveAmount = UnityEngine.Random.Range(m_thirdWaveMinToSpawn, m_thirdWaveMaxToSpawn);
+                                int iWaveAmount = UnityEngine.Random.Range(m_thirdWaveMinToSpawn, m_thirdWaveMaxToSpawn + 1);
 
                                 for (int iWave = 0; iWave < iWaveAmount; iWave++)
                                 {
@@ -776,13 +776,13 @@ namespace DalvoRa
                                             gameObjectCreature.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectCreature.AddComponent(typeof(TimedDestruction));
                                             gameObjectCreature.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectCreature.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -816,7 +816,7 @@ namespace DalvoRa
                             // Boss Effect code. Start.
                             if (m_enableThirdBossEffect)
                             {
-                                int iBossEffectAmount = UnityEngine.Random.Range(m_thirdBossEffectMinAmount, m_thirdBossEffectMaxAmount);
+                                int iBossEffectAmount = UnityEngine.Random.Range(m_thirdBossEffectMinAmount, m_thirdBossEffectMaxAmount + 1);
 
                                 for (int iWave = 0; iWave < iBossEffectAmount; iWave++)
                                 {
@@ -856,13 +856,13 @@ namespace DalvoRa
                                             gameObjectBossEffect.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectBossEffect.AddComponent(typeof(TimedDestruction));
                                             gameObjectBossEffect.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectBossEffect.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -928,14 +928,14 @@ namespace DalvoRa
                             m_character.GetSEMan().AddStatusEffect(m_statusEffectHash, true);
 
                             // Force power needs to be set once.
-                            iForcePowerFourthEffect = UnityEngine.Random.Range(m_fourthBossEffectForcePowerMin, m_fourthBossEffectForcePowerMax);
+                            iForcePowerFourthEffect = UnityEngine.Random.Range(m_fourthBossEffectForcePowerMin, m_fourthBossEffectForcePowerMax + 1);
 
                             // Monster/Creature wave.
                             if (m_enableFourthWave)
                             {
                                 //---------------------------------------------------------------------------------
                                 // Monster/Creature wave code. Start.
-                                int iWaveAmount = UnityEngine.Random.Range(m_fourthWaveMinToSpawn, m_fourthWaveMaxToSpawn);
+                                int iWaveAmount = UnityEngine.Random.Range(m_fourthWaveMinToSpawn, m_fourthWaveMaxToSpawn + 1);
 
                                 for (int iWave = 0; iWave < iWaveAmount; iWave++)
                                 {
@@ -971,13 +971,13 @@ namespace DalvoRa
                                             gameObjectCreature.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectCreature.AddComponent(typeof(TimedDestruction));
                                             gameObjectCreature.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectCreature.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectCreature.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -1011,7 +1011,7 @@ namespace DalvoRa
                             // Boss Effect code. Start.
                             if (m_enableFourthBossEffect)
                             {
-                                int iBossEffectAmount = UnityEngine.Random.Range(m_fourthBossEffectMinAmount, m_fourthBossEffectMaxAmount);
+                                int iBossEffectAmount = UnityEngine.Random.Range(m_fourthBossEffectMinAmount, m_fourthBossEffectMaxAmount + 1);
 
                                 for (int iWave = 0; iWave < iBossEffectAmount; iWave++)
                                 {
@@ -1051,13 +1051,13 @@ namespace DalvoRa
                                             gameObjectBossEffect.AddComponent(typeof(CharacterTimedDestruction));
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                         else
                                         {
                                             gameObjectBossEffect.AddComponent(typeof(TimedDestruction));
                                             gameObjectBossEffect.GetComponent<TimedDestruction>().m_timeout = 60f;
-                                            gameObjectBossEffect.GetComponent<TimedDestruction>().m_triggerOnAwake = true;
+                                            gameObjectBossEffect.GetComponent<TimedDestruction>().Trigger();
                                         }
 
                                     }
@@ -1120,7 +1120,7 @@ namespace DalvoRa
                                             m_character.gameObject.AddComponent(typeof(CharacterTimedDestruction));
                                             m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
                                             m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
-                                            m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_triggerOnAwake = true;
+                                            m_character.gameObject.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                     }
                                     if (m_youLostMessage != "")

@@ -40,15 +40,17 @@ public class RecoveryTests
     public void HealthOverTimeUsesBossSettingsPercentOfMaximumAndAQuarterSecondFloor()
     {
         // Level 2: a creature counts 2 x 5 skill levels, interval 2 - 0.05 - 0.25; a boss 2 x 10, interval 2 - 0.05 - 0.5.
-        Assert.Contains("$se_tickinterval_ah:</color> <color=#orange>1.70s", Tooltip<SE_HoT_HS>(Creature("Troll", 2), _ => { }));
-        Assert.Contains("$se_tickinterval_ah:</color> <color=#orange>1.45s", Tooltip<SE_HoT_HS>(Creature("Bonemass", 2, true), _ => { }));
+        Assert.Contains("$se_tickinterval_ah:</color> <color=orange>1.70s", Tooltip<SE_HoT_HS>(Creature("Troll", 2), _ => { }));
+        Assert.Contains("$se_tickinterval_ah:</color> <color=orange>1.45s", Tooltip<SE_HoT_HS>(Creature("Bonemass", 2, true), _ => { }));
+        // A level override of 4 on a level-1 boar: 2 - 0.1 - 0.025 x 20.
+        Assert.Contains("$se_tickinterval_ah:</color> <color=orange>1.40s", Tooltip<SE_HoT_HS>(Creature("Boar", 1), se => se.m_characterLevel = 4));
 
         World.Player.m_health = 200f;
         World.Player.m_skillLevels[Skills.SkillType.Clubs] = 100f;
         var tooltip = Tooltip<SE_HoT_HS>(World.Player, se => { se.m_useAmountsAsPercent = true; se.m_skill = Skills.SkillType.Clubs; });
         Assert.Contains("$se_health:</color> <color=#40fe53>20.00", tooltip);
         Assert.Contains("$se_healthperlevel_ah:</color> <color=#40fe53>2.00", tooltip);
-        Assert.Contains("$se_tickinterval_ah:</color> <color=#orange>0.25s", tooltip);
+        Assert.Contains("$se_tickinterval_ah:</color> <color=orange>0.25s", tooltip);
     }
 
     [Fact]
@@ -90,6 +92,15 @@ public class RecoveryTests
         var tooltip = Tooltip<SE_SoT_HS>(Creature("Deer", 1), se => { se.m_characterLevel = 3; se.m_skillLevel = 8f; se.m_durationLevel = 4f; });
         Assert.Contains("$se_characterlevel_ah:</color> <color=orange>3.00", tooltip);
         Assert.Contains("$se_duration_ah:</color> <color=orange>11.20s", tooltip);
-        Assert.Contains("$se_stamina:</color> <color=#40fe53>12.00", tooltip);
+        // The level override counts its stars too: 10 + 3 x 5 + 0.25 x 8.
+        Assert.Contains("$se_stamina:</color> <color=#40fe53>27.00", tooltip);
+        // Level 2 set on a level-1 boar: 10 + 2 x 5 + 0.25 x 5.
+        Assert.Contains("$se_eitr:</color> <color=#40fe53>21.25", Tooltip<SE_EoT_HS>(Creature("Boar", 1), se => se.m_characterLevel = 2));
+
+        // The caster's skill is not known yet at Setup: the player's own skill counts.
+        var mage = World.Spawn<Player>("Mage");
+        mage.m_skillLevels[Skills.SkillType.ElementalMagic] = 40f;
+        Assert.Contains("$se_characterskilllevel_ah:</color> <color=orange>40.00", Tooltip<SE_EoT_HS>(mage, se => { se.m_useCasterSkillLevel = true; se.m_skill = Skills.SkillType.ElementalMagic; }));
+        Assert.Contains("$se_characterskilllevel_ah:</color> <color=orange>40.00", Tooltip<SE_SoT_HS>(mage, se => { se.m_useCasterSkillLevel = true; se.m_skill = Skills.SkillType.ElementalMagic; }));
     }
 }

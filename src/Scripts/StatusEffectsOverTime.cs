@@ -93,33 +93,32 @@ public class SE_SoT_HS : StatusEffect
                 {
                     m_characterLevel = m_attacker.GetLevel();
                 }
+            }
 
-                // if we are a player, don't use boss settings
-                if (m_character as Player)
+            // if we are a player, don't use boss settings
+            if (m_character as Player)
+            {
+                characterLevel = m_characterLevel;
+            }
+
+            // boss character should use bosss settings
+            else
+            {
+                if (m_isBoss)
                 {
-                    characterLevel = m_characterLevel;
+                    characterLevel = m_characterLevel * m_bossExtraLevelsPerStar;
                 }
 
-                // boss character should use bosss settings
+                // normal creature levelup settings
                 else
                 {
-                    if (m_isBoss)
-                    {
-                        characterLevel = m_characterLevel * m_bossExtraLevelsPerStar;
-                    }
-
-                    // normal creature levelup settings
-                    else
-                    {
-                        characterLevel = m_characterLevel * m_creatureExtraLevelsPerStar;
-                    }
+                    characterLevel = m_characterLevel * m_creatureExtraLevelsPerStar;
                 }
+            }
 
-                if (characterLevel <= 0)
-                {
-                    characterLevel = 1;
-                }
-                
+            if (characterLevel <= 0)
+            {
+                characterLevel = 1;
             }
             
             if (m_durationLevel <= 0)
@@ -135,7 +134,7 @@ public class SE_SoT_HS : StatusEffect
                 if ((m_character as Player) && m_skill != Skills.SkillType.None)
                 {
 
-                    if (m_useCasterSkillLevel)
+                    if (m_useCasterSkillLevel && m_attacker)
                     {
                         m_skillLevel = m_attacker.GetSkillLevel(m_skill);
                     }

@@ -91,17 +91,17 @@ namespace DalvoRa
           {
               m_characterLevel = m_attacker.GetLevel();
           }
-          if(m_character as Player) characterLevel = m_characterLevel;
-          else if(m_isBoss) characterLevel = m_characterLevel * m_bossExtraLevelsPerStar;
-          else characterLevel = m_characterLevel * m_creatureExtraLevelsPerStar;
-          if(characterLevel <= 0) characterLevel = 1;
         }
+        if(m_character as Player) characterLevel = m_characterLevel;
+        else if(m_isBoss) characterLevel = m_characterLevel * m_bossExtraLevelsPerStar;
+        else characterLevel = m_characterLevel * m_creatureExtraLevelsPerStar;
+        if(characterLevel <= 0) characterLevel = 1;
         if(m_durationLevel <= 0) m_durationLevel = m_characterLevel;
         if(m_skillLevel <= 0)
         {
           if((m_character as Player) && m_skill != 0)
           {
-              if (m_useCasterSkillLevel) m_skillLevel = m_attacker.GetSkillLevel(m_skill);
+              if (m_useCasterSkillLevel && m_attacker) m_skillLevel = m_attacker.GetSkillLevel(m_skill);
               else m_skillLevel = m_character.GetSkillLevel(m_skill);
           }
           else if(m_isBoss) m_skillLevel = m_character.GetLevel() * m_bossExtraLevelsPerStar; else m_skillLevel = m_character.GetLevel() * m_creatureExtraLevelsPerStar;

@@ -82,6 +82,7 @@ namespace DalvoRa
       if(m_amount > 0 && m_interval > 0)
       {
         if(m_duration <= 0) m_duration = m_ttl;
+        characterLevel = m_characterLevel;
         if(m_character as Player)
         {
           if(m_characterLevel <= 0)
@@ -149,11 +150,11 @@ namespace DalvoRa
     {
       var StringBuilder = new StringBuilder(256);
       if (m_tooltip.Length > 0) StringBuilder.AppendFormat("{0}\n", m_tooltip);
-      if (m_duration != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=#orange>{0}s</color>\n", m_duration.ToString("F2"));
+      if (m_duration != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=orange>{0}s</color>\n", m_duration.ToString("F2"));
       if (m_amount != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_health:</color> <color=#40fe53>{0}</color>\n", m_amount.ToString("F2"));
       if (m_amountPerLevel != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_healthperlevel_ah:</color> <color=#40fe53>{0}</color>\n", m_amountPerLevel.ToString("F2"));
       if (m_amountPerSkillLevel != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_healthperskilllevel_ah:</color> <color=#40fe53>{0}</color>\n", m_amountPerSkillLevel.ToString("F2"));
-      if (interval != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=#orange>{0}s</color>\n", interval.ToString("F2"));
+      if (interval != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=orange>{0}s</color>\n", interval.ToString("F2"));
       return StringBuilder.ToString();
     }
   }

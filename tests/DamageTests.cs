@@ -56,8 +56,11 @@ public class DamageTests
         Assert.Null(World.Add(warded, dot));
         Assert.Equal(new[] { "warded" }, MessageHud.instance.m_messages);
 
-        dot.m_hitChance = 0;
+        dot.m_hitChance = 1;
         Assert.Null(World.Add(World.Spawn<Humanoid>("Lucky"), dot));
+        // A hit chance left at 0 makes no roll.
+        dot.m_hitChance = 0;
+        Assert.NotNull(World.Add(World.Spawn<Humanoid>("Unrolled"), dot));
     }
 
     [Fact]
@@ -67,8 +70,8 @@ public class DamageTests
         World.Player.m_skillLevels[Skills.SkillType.Bows] = 20f;
         World.Add(World.Player, bySkill);
         Engine.Run(1.05f);
-        // Skill 20: item level 5, modifier 1 + 0.05 x 20 = 2, so (5 + 5) x (1 + 2).
-        Assert.Equal(70f, World.Player.GetHealth(), 3);
+        // Skill 20: item level 5, modifier 0.05 x 20 = 1, so (5 + 5) x (1 + 1).
+        Assert.Equal(80f, World.Player.GetHealth(), 3);
 
         var bySEMan = World.Register<SE_DoT_HS>("SE_BleedSEMan", se =>
         {
@@ -79,9 +82,9 @@ public class DamageTests
             se.m_enableLogging = false;
         });
         var boar = World.Spawn<Humanoid>("Boar");
-        boar.GetSEMan().AddStatusEffect(bySEMan.name.GetStableHashCode(), false, 2, 0.5f);
+        boar.GetSEMan().AddStatusEffect(bySEMan.name.GetStableHashCode(), false, 2, 10f);
         Engine.Run(1.05f);
-        // Item level 2, modifier 2 x 0.5 = 1, so (5 + 2) x (1 + 1).
+        // Item level 2, skill 10: modifier 2 x 10 x 0.05 = 1, so (5 + 2) x (1 + 1).
         Assert.Equal(86f, boar.GetHealth(), 3);
     }
 
@@ -109,7 +112,7 @@ public class DamageTests
         troll.SetHealth(10f);
         deer.Damage(Hit(20f, troll));
         Assert.Equal(17f, troll.GetHealth(), 3);
-        Assert.Contains("$inventory_blunt:</color> <color=#orange>5.00", dot.GetTooltipString());
+        Assert.Contains("$inventory_blunt:</color> <color=orange>5.00", dot.GetTooltipString());
     }
 
     private static SE_Infection_HS Infection(System.Action<SE_Infection_HS> fields = null) => World.Register<SE_Infection_HS>("SE_Rot", se =>
@@ -143,6 +146,13 @@ public class DamageTests
         Engine.Run(2.05f);
         // Level 3: (2 + 3) x (1 + 0.05 x 3).
         Assert.Equal(94.25f, boar.GetHealth(), 3);
+
+        infection.m_useSEManLevelValues = true;
+        var fawn = World.Spawn<Humanoid>("Fawn");
+        fawn.GetSEMan().AddStatusEffect(infection.name.GetStableHashCode(), false, 2, 10f);
+        Engine.Run(2.05f);
+        // Item level 2, skill 10: (2 + 1) x (1 + 2 x 10 x 0.05).
+        Assert.Equal(94f, fawn.GetHealth(), 3);
     }
 
     [Fact]
@@ -211,6 +221,7 @@ public class DamageTests
         var curse = World.Register<SE_Curse_HS>("SE_Cursed", se =>
         {
             se.m_ttl = 7f;
+            se.m_hitChance = 100;
             se.m_damagePerTick = Blunt(10f);
             se.m_tickDamagePerLevel = Blunt(5f);
             se.m_itemLevel = 2;
@@ -229,8 +240,8 @@ public class DamageTests
         World.Player.transform.position = new Vector3(1f, 2f, 3f);
         World.Add(World.Player, curse);
         Engine.Run(7.5f);
-        // One tick at 4 s: (10 + 5 x (2 - 1)) x (2 x 1).
-        Assert.Equal(70f, World.Player.GetHealth(), 3);
+        // One tick at 4 s: (10 + 5 x (2 - 1)) x (1 + 2 x 1).
+        Assert.Equal(55f, World.Player.GetHealth(), 3);
         var clip = Assert.Single(AudioSource.s_played);
         Assert.Equal((new Vector3(1f, 2f, 3f), 0.5f), (clip.point, clip.volume));
         var ghosts = Object.FindObjectsOfType<MonsterAI>().Where(ai => ai.gameObject != ghost).ToArray();
@@ -243,6 +254,38 @@ public class DamageTests
             Assert.Same(World.Player, ai.GetComponent<Projectile>().m_owner);
         });
         Assert.Equal(3, Object.FindObjectsOfType<Transform>().Count(t => t.gameObject.name == "vfx_haunt(Clone)"));
+    }
+
+    [Fact]
+    public void CurseOrbitsItsSpawnedObjectsAroundItsCarrierAndNeedsNoClips()
+    {
+        var curse = World.Register<SE_Curse_HS>("SE_Orbit", se =>
+        {
+            se.m_ttl = 10f;
+            se.m_hitChance = 100;
+            se.m_canHauntCharacter = true;
+            se.m_hauntedObjects = new[] { new GameObject("Wisp") };
+            se.m_timeBetweenObjects = 1f;
+            se.m_minToSpawn = 1;
+            se.m_maxToSpawn = 1;
+            se.m_groundOffset = 0f;
+            se.m_rotateAroundCharacter = true;
+            se.m_rotationDegreesPerSecond = 90;
+            se.m_enableLogging = false;
+        });
+        World.Add(World.Player, curse);
+        Engine.Run(1.1f);
+        var wisp = Object.FindObjectsOfType<Transform>().Single(t => t.gameObject.name == "Wisp(Clone)");
+        var start = wisp.position;
+        Engine.Run(0.5f);
+        // Five frames at 90 degrees a second: 45 degrees about the player, at the same distance.
+        var now = wisp.position;
+        Assert.Equal(start.magnitude, now.magnitude, 3);
+        Assert.Equal(System.Math.Cos(System.Math.PI / 4), (start.x * now.x + start.z * now.z) / (start.magnitude * now.magnitude), 3);
+        Assert.Empty(AudioSource.s_played);
+
+        curse.m_hitChance = 0;
+        Assert.Null(World.Add(World.Spawn<Humanoid>("Lucky"), curse));
     }
 
     [Fact]
@@ -288,6 +331,14 @@ public class DamageTests
         World.Add(lucky, sunder);
         Engine.Run(3f);
         Assert.Equal(100f, lucky.GetHealth());
+
+        // One roll each, not one a frame until it lands.
+        sunder.m_hitChance = 50;
+        var crowd = Enumerable.Range(0, 10).Select(i => World.Spawn<Humanoid>("Crowd" + i)).ToArray();
+        foreach (var one in crowd) World.Add(one, sunder);
+        Engine.Run(3f);
+        Assert.Contains(crowd, one => one.GetHealth() == 100f);
+        Assert.Contains(crowd, one => one.GetHealth() < 100f);
     }
 
     [Fact]

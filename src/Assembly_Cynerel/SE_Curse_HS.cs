@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using UnityEngine;
@@ -76,6 +77,7 @@ public class SE_Curse_HS : StatusEffect
     private float m_objectTimer;
     private Vector3 spawnPoint;
     private GameObject lastObject;
+    private List<GameObject> m_orbitingObjects;
     //-SetLevel Use SEMan
     private float m_damageModifier;
 
@@ -151,6 +153,7 @@ public class SE_Curse_HS : StatusEffect
             if(m_enableLogging) {Debug.Log("Character is immune, due to having effect: " + m_immunityStatusEffect);}
             return false;
         }
+        m_hitRoll = Random.Range(1, 101);
         if(m_hitRoll > m_hitChance) {
             if (m_enableLogging) {Debug.Log("Hit Roll failed with a roll of: " + m_hitRoll);}
             return false;
@@ -196,7 +199,7 @@ public class SE_Curse_HS : StatusEffect
         base.UpdateStatusEffect(dt);
 
         //---Roll
-        m_hitRoll = Random.Range( 1, 100 );
+        m_hitRoll = Random.Range( 1, 101 );
         if (m_enableLogging) { Debug.Log("Hit Roll = " + m_hitRoll); }
 
         //---Damage Over Time---
@@ -214,7 +217,7 @@ public class SE_Curse_HS : StatusEffect
             var hitData = new HitData();
             hitData.m_point = m_character.GetCenterPoint();
             hitData.m_damage = damageTypes;
-            hitData.m_damage.Modify(m_damageModifier);
+            hitData.m_damage.Modify(1f + m_damageModifier);
             m_character.ApplyDamage(hitData, true, true);
         }
 
@@ -222,16 +225,22 @@ public class SE_Curse_HS : StatusEffect
         if (m_canHauntCharacter) {
             m_audioTimer += dt;
             m_objectTimer += dt;
+            //--Rotate spawned objects around the character
+            if (m_orbitingObjects != null) {
+                foreach (var orbiting in m_orbitingObjects) {
+                    if (orbiting) orbiting.transform.RotateAround(m_character.transform.position, m_character.transform.up, m_rotationDegreesPerSecond * dt);
+                }
+            }
             //--Non-Monster Sound Player
-            if (m_audioTimer > m_timeBetweenClips) {
+            if (m_audioTimer > m_timeBetweenClips && m_hauntedAudioClips.Length > 0) {
                 m_audioTimer = 0f;
                 AudioSource.PlayClipAtPoint(RandomClip(), m_character.transform.position, m_volume);
                 if (m_enableLogging) {Debug.Log("Played an Audio Clip with a volume of: " + m_volume);}
             }
             //--Non-Monster Spawning Settings
-            if (m_objectTimer > m_timeBetweenObjects) {
+            if (m_objectTimer > m_timeBetweenObjects && m_hauntedObjects.Length > 0) {
                 m_objectTimer = 0f;
-                var amount = Random.Range(m_minToSpawn, m_maxToSpawn);
+                var amount = Random.Range(m_minToSpawn, m_maxToSpawn + 1);
                 for (var i = 0; i < amount; i++)
                 {
                     var spawnLoc = m_character.transform.position;
@@ -264,7 +273,7 @@ public class SE_Curse_HS : StatusEffect
                         if (m_useRandomRotationDegreesPerSecond) {
                             m_rotationDegreesPerSecond = Random.Range(10, 100);
                         }
-                        objSpawn.transform.RotateAround(m_character.transform.position, m_character.transform.up, m_rotationDegreesPerSecond * Time.deltaTime);
+                        (m_orbitingObjects ??= new List<GameObject>()).Add(objSpawn);
                         if (m_enableLogging) {Debug.Log(objSpawn.name + "Set to rotate around: " + m_character.name);}
                     }
                     //--Projectile Setup
@@ -343,7 +352,7 @@ public class SE_Curse_HS : StatusEffect
     public override void SetLevel(int itemLevel, float skillLevel) {
         if (m_useSEManLevelValues) {
             if (m_enableLogging) {Debug.Log("Using SEMan Values:");}
-            m_damageModifier = itemLevel * skillLevel;
+            m_damageModifier = itemLevel * skillLevel * m_levelDamageModifier;
             if (m_enableLogging)
             {
                 Debug.Log("Damage Modifier = " + m_damageModifier);
@@ -353,10 +362,10 @@ public class SE_Curse_HS : StatusEffect
             {
                 Debug.Log("Attacker Level = " + m_itemLevel);
             }
-            m_attackersSkillLevel = itemLevel;
+            m_attackersSkillLevel = skillLevel;
             if (m_enableLogging)
             {
-                Debug.Log("Attacker Skill Level = " + m_itemLevel);
+                Debug.Log("Attacker Skill Level = " + m_attackersSkillLevel);
             }
         }
     }

@@ -117,7 +117,8 @@ public class SE_Sundered_HS : StatusEffect
         if (!b_isSundered)
         {
             // calculate hit chance
-            m_hitRoll = Random.Range(1, 100);
+            m_hitRoll = Random.Range(1, 101);
+            b_isSundered = true;
             
             if (m_enableLogging) {Debug.Log("Hit Roll = " + m_hitRoll);}
 
@@ -131,8 +132,6 @@ public class SE_Sundered_HS : StatusEffect
                 };
                 
                 m_character.ApplyDamage(hit, true, true);
-                
-                b_isSundered = true;
                 
                 if (m_enableLogging) {Debug.Log("Sundered: " + b_isSundered);}
             }

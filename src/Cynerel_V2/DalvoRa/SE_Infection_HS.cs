@@ -132,7 +132,7 @@ namespace DalvoRa
             }
             else
             {
-                m_hitRoll = UnityEngine.Random.Range(1, 100);
+                m_hitRoll = UnityEngine.Random.Range(1, 101);
                 if (m_enableLogging)
                 {
                     Debug.Log("Hit Roll = " + m_hitRoll);
@@ -531,7 +531,7 @@ namespace DalvoRa
         public override void SetLevel(int itemLevel, float skillLevel)
         {
             if (m_useSEManLevelValues) {            
-                m_damageModifier = itemLevel * skillLevel;
+                m_damageModifier = itemLevel * skillLevel * m_skillDamageModifier;
                 if (m_enableLogging)
                 {
                     Debug.Log("Damage Modifier = " + m_damageModifier);

@@ -66,7 +66,7 @@ namespace DalvoRa
             base.UpdateStatusEffect(dt);
             m_addTimer += dt;
 
-            m_hitRoll = UnityEngine.Random.Range(1, 100);
+            m_hitRoll = UnityEngine.Random.Range(1, 101);
             if (m_hitRoll > m_hitChance)
             {
                 return;

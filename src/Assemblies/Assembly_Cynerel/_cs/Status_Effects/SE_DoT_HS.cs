@@ -104,9 +104,9 @@ namespace DalvoRa
         if (m_enableLogging) Debug.Log("Character is immune due to having effect: " + m_immunityStatusEffect);
         return false;
       }
-      m_hitRoll = UnityEngine.Random.Range(1, 100);
+      m_hitRoll = UnityEngine.Random.Range(1, 101);
       if (m_enableLogging) Debug.Log("Hit Roll = " + m_hitRoll);
-      if (m_hitRoll != 0.0 && m_hitRoll > (double) m_hitChance)
+      if (m_hitChance != 0 && m_hitRoll > (double) m_hitChance)
       {
         if (m_enableLogging) Debug.Log("Hit Roll failed with a roll of: " + m_hitRoll);
         return false;
@@ -132,7 +132,7 @@ namespace DalvoRa
         }
         if (m_itemLevel <= 1) m_itemLevel = 1;
         if (m_skillLevel <= 1) m_skillLevel = 1f;
-        m_damageModifier = 1f + m_levelDamageModifier * m_skillLevel;
+        m_damageModifier = m_levelDamageModifier * m_skillLevel;
       }
     }
 
@@ -177,12 +177,12 @@ namespace DalvoRa
       if (m_useSEManLevelValues)
       {
         if (m_enableLogging) Debug.Log("Using SEMan Values:");
-        m_damageModifier = itemLevel * skillLevel;
+        m_damageModifier = itemLevel * skillLevel * m_levelDamageModifier;
         if (m_enableLogging) Debug.Log("Damage Modifier = " + m_damageModifier);
         m_itemLevel = itemLevel;
         if (m_enableLogging) Debug.Log("Attacker Level = " + m_itemLevel);
-        m_skillLevel = itemLevel;
-        if (m_enableLogging) Debug.Log("Attacker Skill Level = " + m_itemLevel);
+        m_skillLevel = skillLevel;
+        if (m_enableLogging) Debug.Log("Attacker Skill Level = " + m_skillLevel);
       }
     }
 
@@ -190,32 +190,32 @@ namespace DalvoRa
     {
       var fStringBuilder = new StringBuilder(256);
       if (m_tooltip.Length > 0) fStringBuilder.AppendFormat("{0}\n", m_tooltip);
-      if (m_hitChance != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_hitchance_ah:</color> <color=#orange>{0}%</color>\n", m_hitChance);
+      if (m_hitChance != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_hitchance_ah:</color> <color=orange>{0}%</color>\n", m_hitChance);
       if(showDamageTooltip)
       {
         fStringBuilder.AppendFormat("<color=#8dccff>  $se_damage_ah:</color>\n");
-        if (m_damagePerTick.m_blunt != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_blunt:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_blunt.ToString("F2"));
-        if (m_damagePerTick.m_pierce != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_pierce:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_pierce.ToString("F2"));
-        if (m_damagePerTick.m_slash != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_slash:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_slash.ToString("F2"));
-        if (m_damagePerTick.m_fire != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_fire:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_fire.ToString("F2"));
-        if (m_damagePerTick.m_frost != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_frost:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_frost.ToString("F2"));
-        if (m_damagePerTick.m_lightning != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_lightning:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_lightning.ToString("F2"));
-        if (m_damagePerTick.m_poison != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_poison:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_poison.ToString("F2"));
-        if (m_damagePerTick.m_spirit != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_spirit:</color> <color=#orange>{0}</color>\n", m_damagePerTick.m_spirit.ToString("F2"));
+        if (m_damagePerTick.m_blunt != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_blunt:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_blunt.ToString("F2"));
+        if (m_damagePerTick.m_pierce != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_pierce:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_pierce.ToString("F2"));
+        if (m_damagePerTick.m_slash != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_slash:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_slash.ToString("F2"));
+        if (m_damagePerTick.m_fire != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_fire:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_fire.ToString("F2"));
+        if (m_damagePerTick.m_frost != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_frost:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_frost.ToString("F2"));
+        if (m_damagePerTick.m_lightning != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_lightning:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_lightning.ToString("F2"));
+        if (m_damagePerTick.m_poison != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_poison:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_poison.ToString("F2"));
+        if (m_damagePerTick.m_spirit != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_spirit:</color> <color=orange>{0}</color>\n", m_damagePerTick.m_spirit.ToString("F2"));
         fStringBuilder.AppendFormat("<color=#8dccff>  $se_damageperlevel_ah:</color>\n");
-        if (m_tickDamagePerLevel.m_blunt != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_blunt:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_blunt.ToString("F2"));
-        if (m_tickDamagePerLevel.m_pierce != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_pierce:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_pierce.ToString("F2"));
-        if (m_tickDamagePerLevel.m_slash != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_slash:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_slash.ToString("F2"));
-        if (m_tickDamagePerLevel.m_fire != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_fire:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_fire.ToString("F2"));
-        if (m_tickDamagePerLevel.m_frost != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_frost:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_frost.ToString("F2"));
-        if (m_tickDamagePerLevel.m_lightning != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_lightning:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_lightning.ToString("F2"));
-        if (m_tickDamagePerLevel.m_poison != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_poison:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_poison.ToString("F2"));
-        if (m_tickDamagePerLevel.m_spirit != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_spirit:</color> <color=#orange>{0}</color>\n", m_tickDamagePerLevel.m_spirit.ToString("F2"));
+        if (m_tickDamagePerLevel.m_blunt != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_blunt:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_blunt.ToString("F2"));
+        if (m_tickDamagePerLevel.m_pierce != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_pierce:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_pierce.ToString("F2"));
+        if (m_tickDamagePerLevel.m_slash != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_slash:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_slash.ToString("F2"));
+        if (m_tickDamagePerLevel.m_fire != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_fire:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_fire.ToString("F2"));
+        if (m_tickDamagePerLevel.m_frost != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_frost:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_frost.ToString("F2"));
+        if (m_tickDamagePerLevel.m_lightning != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_lightning:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_lightning.ToString("F2"));
+        if (m_tickDamagePerLevel.m_poison != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_poison:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_poison.ToString("F2"));
+        if (m_tickDamagePerLevel.m_spirit != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>   $inventory_spirit:</color> <color=orange>{0}</color>\n", m_tickDamagePerLevel.m_spirit.ToString("F2"));
       }
-      if (m_damageModifier != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  {0} $se_damagemodifier_ah:</color> <color=#orange>{1}%</color>\n", "$skill_" + m_damageModifierSkill.ToString().ToLower(), ((m_damageModifier - 1f) * 100).ToString("F2"));
-      if (totalDamage != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_totaldamage_ah:</color> <color=#orange>{0}%</color>\n", totalDamage.ToString("F2"));
-      if (m_ttl != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=#orange>{0}s</color>\n", m_ttl);
-      if (m_tickInterval != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=#orange>{0}s</color>\n", m_tickInterval.ToString("F2"));
+      if (m_damageModifier != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  {0} $se_damagemodifier_ah:</color> <color=orange>{1}%</color>\n", "$skill_" + m_damageModifierSkill.ToString().ToLower(), (m_damageModifier * 100).ToString("F2"));
+      if (totalDamage != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_totaldamage_ah:</color> <color=orange>{0}%</color>\n", totalDamage.ToString("F2"));
+      if (m_ttl != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=orange>{0}s</color>\n", m_ttl);
+      if (m_tickInterval != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=orange>{0}s</color>\n", m_tickInterval.ToString("F2"));
       if(m_enableLifeDrain)
       {
         if (m_usePercentOfDamage && m_percentOfDamage != 0.0) fStringBuilder.AppendFormat("<color=#8dccff>  $se_leechpercent_ah:</color> <color=#40fe53>{0}% of damage</color>\n", m_percentOfDamage.ToString());

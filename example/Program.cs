@@ -262,10 +262,11 @@ internal static class Program
         var curse = World.Register<SE_Curse_HS>("SE_Cursed", se =>
         {
             se.m_ttl = 13f;
+            se.m_hitChance = 100;
             se.m_damagePerTick = Blunt(10f);
             se.m_tickDamagePerLevel = Blunt(5f);
             se.m_itemLevel = 2;
-            se.m_levelDamageModifier = 1f;
+            se.m_levelDamageModifier = 0.5f;
             se.m_speedModifier = -0.3f;
             se.m_canHauntCharacter = true;
             se.m_hauntedAudioClips = new[] { new AudioClip { name = "whisper" }, new AudioClip { name = "scream" } };
@@ -508,8 +509,8 @@ internal static class Program
             World.Create();
             var camera = Camera.main.GetComponent<GameCamera>();
             StatusEffect dive = jalvito
-                ? World.Register<Assembly_Cynerel.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = -0.5f; })
-                : World.Register<DalvoRa.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = -0.5f; });
+                ? World.Register<Assembly_Cynerel.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = 0.5f; })
+                : World.Register<DalvoRa.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = 0.5f; });
             Console.WriteLine($"{dive.GetType().FullName}:");
             var player = World.Player;
             World.Add(player, dive);

@@ -181,7 +181,7 @@ namespace Assembly_Cynerel
 
         public override void ModifyFallDamage(float baseDamage, ref float damage)
         {
-            damage += baseDamage * this.damageReduction;
+            damage += baseDamage * (this.damageReduction - 1f);
             if (damage < 0.0f)
             {
                 damage = 0.0f;
@@ -194,15 +194,15 @@ namespace Assembly_Cynerel
             if (this.m_tooltip.Length > 0)
                 stringBuilder.AppendFormat("{0}\n", (object)this.m_tooltip);
             if (this.m_diveDuration != 0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_diveduration_ah:</color> <color=#orange>{0}m</color>\n", (object)(this.m_diveDuration/60).ToString());
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_diveduration_ah:</color> <color=orange>{0}m</color>\n", (object)(this.m_diveDuration/60).ToString());
             if (this.m_surfaceDuration != 0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_surfaceduration_ah:</color> <color=#orange>{0}m</color>\n", (object)(this.m_surfaceDuration/60).ToString());
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_surfaceduration_ah:</color> <color=orange>{0}m</color>\n", (object)(this.m_surfaceDuration/60).ToString());
             if (this.m_sinkDamageModifier != 1.0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_divedamage_ah:</color> <color=#orange>{0}%</color>\n", (object)((this.m_sinkDamageModifier - 1f) * 100f).ToString("+0;-0"));
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_divedamage_ah:</color> <color=orange>{0}%</color>\n", (object)((this.m_sinkDamageModifier - 1f) * 100f).ToString("+0;-0"));
             if (this.m_dropSpeed != 0.0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_limitdivespeed_ah:</color> <color=#orange>{0}m/s</color>\n", (object)this.m_dropSpeed.ToString("0"));
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_limitdivespeed_ah:</color> <color=orange>{0}m/s</color>\n", (object)this.m_dropSpeed.ToString("0"));
             if (this.m_movementSpeedModifier != 0.0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=#orange>{0}%</color>\n", (object)(this.m_movementSpeedModifier * 100f).ToString("+0;-0"));
+                stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=orange>{0}%</color>\n", (object)(this.m_movementSpeedModifier * 100f).ToString("+0;-0"));
             return stringBuilder.ToString();
         }
     }

@@ -116,7 +116,7 @@ public class SkillEffectTests
         Assert.Equal((1.5f, 1f, 32f, 27f), (bows, clubs, swords, axes));
         Assert.Equal((5f, 12.5f, 6f, 5.5f, 12f), (noise, stealth, walk, swim, jump.y));
         Assert.Equal(HitData.DamageModifier.Resistant, mods.m_frost);
-        Assert.Contains("$inventory_resistant</color><color=#8dccff> Vs</color>  <color=#orange>$inventory_frost", passive.GetTooltipString());
+        Assert.Contains("$inventory_resistant</color><color=#8dccff> Vs</color>  <color=orange>$inventory_frost", passive.GetTooltipString());
 
         active.m_modifyAttackSkill = Skills.SkillType.All;
         seman.ModifyAttack(Skills.SkillType.Clubs, ref club);
@@ -164,11 +164,19 @@ public class SkillEffectTests
         Assert.True(World.Player.GetSEMan().HaveStatusEffect("SE_Boon"));
         Assert.Equal(new[] { "boon: Boon", "found: Legendary" }, MessageHud.instance.m_messages);
         Assert.Equal(new[] { "Legendary(Clone)", "vfx_boon(Clone)", "vfx_drop(Clone)" }, Spawned());
+
+        // Without rare drops, a tier's list may be left empty.
+        World.Create();
+        World.Player.m_skillLevels[Skills.SkillType.WoodCutting] = 60f;
+        World.Add(World.Player, Tradeskill(se => { se.m_enableRareDrops = false; se.m_rareDropList = new ItemDrop[0]; }));
+        Engine.Run(3.5f);
+        Assert.Equal(new[] { "boon: Boon" }, MessageHud.instance.m_messages);
     }
 
     [Theory]
     [InlineData(24f, null)]
     [InlineData(25f, "Uncommon(Clone)")]
+    [InlineData(49.5f, "Uncommon(Clone)")]
     [InlineData(74f, "Rare(Clone)")]
     [InlineData(99f, "Epic(Clone)")]
     public void TradeskillDropsFromTheListOfTheSkillsTier(float skill, string drop)
@@ -222,7 +230,7 @@ public class SkillEffectTests
     [Fact]
     public void DivingModifiesSpeedSinkingAndFallDamageByDiveSkillWhenSet()
     {
-        var dive = Dive<DalvoRa.SE_Diving_HS>(se => { se.m_useDiveSkillLevel = true; se.m_diveSkill = Skills.SkillType.Swim; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = -0.5f; });
+        var dive = Dive<DalvoRa.SE_Diving_HS>(se => { se.m_useDiveSkillLevel = true; se.m_diveSkill = Skills.SkillType.Swim; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = 0.5f; });
         World.Player.m_skillLevels[Skills.SkillType.Swim] = 10f;
         var active = World.Add(World.Player, dive);
         float walk = 10f, fall = 10f;
@@ -230,9 +238,9 @@ public class SkillEffectTests
         World.Player.GetSEMan().ModifySpeed(10f, ref walk);
         World.Player.GetSEMan().ModifyWalkVelocity(ref velocity);
         World.Player.GetSEMan().ModifyFallDamage(10f, ref fall);
-        // Skill 10: speed -0.5 + 0.05, sinking at most 2 + 0.4, fall damage -0.5 - 0.1, diving 600 + 600 s.
+        // Skill 10: speed -0.5 + 0.05, sinking at most 2 + 0.4, fall damage 0.5 - 0.1 of itself, diving 600 + 600 s.
         Assert.Equal((5.5f, -2.4f, 4f), (walk, velocity.y, fall));
-        Assert.Contains("$se_diveduration_ah:</color> <color=#orange>20m", active.GetTooltipString());
+        Assert.Contains("$se_diveduration_ah:</color> <color=orange>20m", active.GetTooltipString());
         Engine.Run(1199f, 1f);
         Assert.False(World.Player.m_canSwim);
     }
@@ -247,6 +255,9 @@ public class SkillEffectTests
         Assert.Equal((true, 0.3f), PlayerAndCamera());
 
         World.Add(World.Player, dive);
+        float fall = 10f;
+        World.Player.GetSEMan().ModifyFallDamage(10f, ref fall);
+        Assert.Equal(10f, fall);
         DivesThirtySecondsThenSurfacesForTen();
         World.Player.GetSEMan().RemoveStatusEffect("SE_Diving".GetStableHashCode());
         Assert.Equal((true, 0.3f), PlayerAndCamera());

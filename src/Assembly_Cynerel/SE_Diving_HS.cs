@@ -150,7 +150,7 @@ public class SE_Diving_HS : StatusEffect
     //-Damage Modifier
     public override void ModifyFallDamage(float baseDamage, ref float damage)
     {
-        damage += baseDamage * damageReduction;
+        damage += baseDamage * (damageReduction - 1f);
         if (damage < 0f)
         {
             damage = 0f;
@@ -167,23 +167,23 @@ public class SE_Diving_HS : StatusEffect
         }
         if (m_diveDuration != 0f)
         {
-            stringBuilder.AppendFormat("<color=#8dccff>  $se_diveduration_ah:</color> <color=#orange>{0}m</color>\n", (m_diveDuration / 60f).ToString());
+            stringBuilder.AppendFormat("<color=#8dccff>  $se_diveduration_ah:</color> <color=orange>{0}m</color>\n", (m_diveDuration / 60f).ToString());
         }
         if (m_surfaceDuration != 0f)
         {
-            stringBuilder.AppendFormat("<color=#8dccff>  $se_surfaceduration_ah:</color> <color=#orange>{0}m</color>\n", (m_surfaceDuration / 60f).ToString());
+            stringBuilder.AppendFormat("<color=#8dccff>  $se_surfaceduration_ah:</color> <color=orange>{0}m</color>\n", (m_surfaceDuration / 60f).ToString());
         }
         if (m_sinkDamageModifier != 1f)
         {
-            stringBuilder.AppendFormat("<color=#8dccff>  $se_divedamage_ah:</color> <color=#orange>{0}%</color>\n", ((m_sinkDamageModifier - 1f) * 100f).ToString("+0;-0"));
+            stringBuilder.AppendFormat("<color=#8dccff>  $se_divedamage_ah:</color> <color=orange>{0}%</color>\n", ((m_sinkDamageModifier - 1f) * 100f).ToString("+0;-0"));
         }
         if (m_dropSpeed != 0f)
         {
-            stringBuilder.AppendFormat("<color=#8dccff>  $se_limitdivespeed_ah:</color> <color=#orange>{0}m/s</color>\n", m_dropSpeed.ToString("0"));
+            stringBuilder.AppendFormat("<color=#8dccff>  $se_limitdivespeed_ah:</color> <color=orange>{0}m/s</color>\n", m_dropSpeed.ToString("0"));
         }
         if (m_movementSpeedModifier != 0f)
         {
-            stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=#orange>{0}%</color>\n", (m_movementSpeedModifier * 100f).ToString("+0;-0"));
+            stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=orange>{0}%</color>\n", (m_movementSpeedModifier * 100f).ToString("+0;-0"));
         }
         return stringBuilder.ToString();
     }

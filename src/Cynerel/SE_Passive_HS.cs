@@ -154,7 +154,7 @@ namespace DalvoRa
         {
           bonusTimer = 0f;
           
-          bonusHitRoll = Random.Range(1, 100);
+          bonusHitRoll = Random.Range(1, 101);
           if (bonusHitRoll <= m_bonusHitChance)
           {
             if (!string.IsNullOrEmpty(m_bonusMessage))
@@ -178,7 +178,7 @@ namespace DalvoRa
       {
         return;
       }
-      onDamagedHitRoll = Random.Range(1, 100);
+      onDamagedHitRoll = Random.Range(1, 101);
       if (onDamagedHitRoll <= m_onDamageHitChance)
       {
         if (m_attackerOnDamagedEffect != null)
@@ -268,7 +268,7 @@ namespace DalvoRa
     // Skill Level, we chain it with + SkillLevelTypes
     public override void ModifySkillLevel(Skills.SkillType skill, ref float value)
     {
-      if (m_skillLevel != Skills.SkillType.None)
+      if (m_skillLevel != Skills.SkillType.None || m_skillLevel2 != Skills.SkillType.None || m_skillLevel3 != Skills.SkillType.None)
       {
         if (m_skillLevel == Skills.SkillType.All || m_skillLevel == skill)
         {
@@ -340,16 +340,16 @@ namespace DalvoRa
         {
         stringBuilder.AppendFormat("<color=#00a3ff>  $se_bonuseffect_ah:</color>");
         stringBuilder.AppendFormat("<color=#3a5bca> {0}</color>\n", bonusEffectName.ToString());
-        stringBuilder.AppendFormat("<color=#00a3ff>   $se_bonuseffectchance_ah:</color> <color=#orange>{0}%</color>\n", m_bonusHitChance.ToString());
+        stringBuilder.AppendFormat("<color=#00a3ff>   $se_bonuseffectchance_ah:</color> <color=orange>{0}%</color>\n", m_bonusHitChance.ToString());
         }
 
         if (m_onDamageHitChance != 0)
         {
         stringBuilder.AppendFormat("<color=#8dccff>  $se_ondamaged_ah:\n");
-        stringBuilder.AppendFormat("<color=#8dccff>   $se_hitchance_ah:</color> <color=#orange>{0}%</color>\n", m_onDamageHitChance.ToString());
+        stringBuilder.AppendFormat("<color=#8dccff>   $se_hitchance_ah:</color> <color=orange>{0}%</color>\n", m_onDamageHitChance.ToString());
         if (m_onDamagedDamageModifier != 1f)
         {
-          stringBuilder.AppendFormat("<color=#8dccff>   $se_ondamagemodifier_ah:</color> <color=#orange>{0}%</color>\n", ((m_onDamagedDamageModifier - 1f) * 100f).ToString());
+          stringBuilder.AppendFormat("<color=#8dccff>   $se_ondamagemodifier_ah:</color> <color=orange>{0}%</color>\n", ((m_onDamagedDamageModifier - 1f) * 100f).ToString());
         }
         if (m_attackerOnDamagedEffect != null)
         {
@@ -358,71 +358,71 @@ namespace DalvoRa
       }
       if (m_raiseSkillModifier != 0)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  $se_raiseskill_ah: {0}</color> <color=#orange>{1}%</color>\n", "$skill_" + m_raiseSkill.ToString().ToLower(), (m_raiseSkillModifier * 100f).ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  $se_raiseskill_ah: {0}</color> <color=orange>{1}%</color>\n", "$skill_" + m_raiseSkill.ToString().ToLower(), (m_raiseSkillModifier * 100f).ToString("+0;-0"));
 			}
       if (m_attackDamageModifier != 1)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_damage_ah:</color> <color=#orange>{0}%</color>\n", ((m_attackDamageModifier - 1f) * 100f).ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_damage_ah:</color> <color=orange>{0}%</color>\n", ((m_attackDamageModifier - 1f) * 100f).ToString("+0;-0"));
       }
 			if (m_additonalCarryWeight != 0)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  $se_max_carryweight:</color> <color=#orange>{0}</color>\n", m_additonalCarryWeight.ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  $se_max_carryweight:</color> <color=orange>{0}</color>\n", m_additonalCarryWeight.ToString("+0;-0"));
 			}
 			if (m_healthRegenOverTime != 0)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_health_ah:</color> <color=#orange>{0}</color>\n", m_healthRegenOverTime.ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_health_ah:</color> <color=orange>{0}</color>\n", m_healthRegenOverTime.ToString("+0;-0"));
       }
       if (m_staminaRegenOverTime != 0)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_stamina_ah:</color> <color=#orange>{0}</color>\n", m_staminaRegenOverTime.ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_stamina_ah:</color> <color=orange>{0}</color>\n", m_staminaRegenOverTime.ToString("+0;-0"));
       }
       if (m_eitrRegenOverTime != 0)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_eitr_ah:</color> <color=#orange>{0}</color>\n", m_eitrRegenOverTime.ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_eitr_ah:</color> <color=orange>{0}</color>\n", m_eitrRegenOverTime.ToString("+0;-0"));
       }
       if (m_regenOverTimeInterval != 0)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_regenovertime_ah:</color> <color=#orange>{0}s</color>\n", m_regenOverTimeInterval.ToString());
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_regenovertime_ah:</color> <color=orange>{0}s</color>\n", m_regenOverTimeInterval.ToString());
       }
 			if (m_healthRegenMultiplier != 1)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  $se_healthregen_ah:</color> <color=#orange>{0}%</color>\n", ((m_healthRegenMultiplier - 1f) * 100f).ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  $se_healthregen_ah:</color> <color=orange>{0}%</color>\n", ((m_healthRegenMultiplier - 1f) * 100f).ToString("+0;-0"));
 			}
 			if (m_staminaRegenMultiplier != 1)
 			{
-			  stringBuilder.AppendFormat("<color=#8dccff>  $se_staminaregen_ah:</color> <color=#orange>{0}%</color>\n", ((m_staminaRegenMultiplier - 1f) * 100f).ToString("+0;-0"));
+			  stringBuilder.AppendFormat("<color=#8dccff>  $se_staminaregen_ah:</color> <color=orange>{0}%</color>\n", ((m_staminaRegenMultiplier - 1f) * 100f).ToString("+0;-0"));
 			}
 			if (m_eitrRegenMultiplier != 1)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  $se_eitrregen_ah:</color> <color=#orange>{0}%</color>\n", ((m_eitrRegenMultiplier - 1f) * 100f).ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  $se_eitrregen_ah:</color> <color=orange>{0}%</color>\n", ((m_eitrRegenMultiplier - 1f) * 100f).ToString("+0;-0"));
 			}
 			if (m_skillLevel != Skills.SkillType.None)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  {0}:</color> <color=#orange>{1}</color>\n", "$skill_" + m_skillLevel.ToString().ToLower(), m_skillLevelModifier.ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  {0}:</color> <color=orange>{1}</color>\n", "$skill_" + m_skillLevel.ToString().ToLower(), m_skillLevelModifier.ToString("+0;-0"));
 			}
 			if (m_skillLevel2 != Skills.SkillType.None)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  {0}</color> <color=#orange>{1}</color>\n", "$skill_" + m_skillLevel2.ToString().ToLower(), m_skillLevelModifier2.ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  {0}</color> <color=orange>{1}</color>\n", "$skill_" + m_skillLevel2.ToString().ToLower(), m_skillLevelModifier2.ToString("+0;-0"));
 			}
 			if (m_skillLevel3 != Skills.SkillType.None)
 			{
-				stringBuilder.AppendFormat("<color=#8dccff>  {0}</color> <color=#orange>{1}</color>\n", "$skill_" + m_skillLevel3.ToString().ToLower(), m_skillLevelModifier3.ToString("+0;-0"));
+				stringBuilder.AppendFormat("<color=#8dccff>  {0}</color> <color=orange>{1}</color>\n", "$skill_" + m_skillLevel3.ToString().ToLower(), m_skillLevelModifier3.ToString("+0;-0"));
 			}
 			if (m_noiseModifier != 0)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_noisemod:</color> <color=#orange>{0}%</color>\n", (m_noiseModifier * 100f).ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_noisemod:</color> <color=orange>{0}%</color>\n", (m_noiseModifier * 100f).ToString("+0;-0"));
       }
       if (m_stealthModifier != 0)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_sneakmod:</color> <color=#orange>{0}%</color>\n", (m_stealthModifier * 100f).ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_sneakmod:</color> <color=orange>{0}%</color>\n", (m_stealthModifier * 100f).ToString("+0;-0"));
       }
       if (m_speedModifier != 0f)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=#orange>{0}%</color>\n", (m_speedModifier * 100f).ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=orange>{0}%</color>\n", (m_speedModifier * 100f).ToString("+0;-0"));
       }
       if (m_jumpModifier.y != 0f)
       {
-        stringBuilder.AppendFormat("<color=#8dccff>  $se_jumpmodifier_ah:</color> <color=#orange>{0}%</color>\n", (m_jumpModifier.y * 100f).ToString("+0;-0"));
+        stringBuilder.AppendFormat("<color=#8dccff>  $se_jumpmodifier_ah:</color> <color=orange>{0}%</color>\n", (m_jumpModifier.y * 100f).ToString("+0;-0"));
       }
       if (m_damageMods.Count > 0)
       {
@@ -465,7 +465,7 @@ namespace DalvoRa
               str += "\n   <color=#d83000>$inventory_veryweak</color><color=#8dccff> Vs</color>";
               break;
           }
-          str += "  <color=#orange>";
+          str += "  <color=orange>";
           switch (mod.m_type)
           {
             case HitData.DamageType.Blunt:

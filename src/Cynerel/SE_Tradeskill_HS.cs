@@ -98,7 +98,7 @@ namespace DalvoRa
           return false;
         }
       }
-      hitRoll = Random.Range(1, 100);
+      hitRoll = Random.Range(1, 101);
       if (hitRoll > m_hitChance)
       {
         if (m_enableLogging)
@@ -119,21 +119,21 @@ namespace DalvoRa
         {
           m_materialDropChance = (int)Mathf.Floor(skillLevel);
         }
-        itemHitRoll = Random.Range(1, 100);
+        itemHitRoll = Random.Range(1, 101);
         Vector3 position = ((Component)m_character).transform.position;
         Vector2 vector = Random.insideUnitCircle * m_dropSpawnRadius;
         spawnPoint = position + new Vector3(vector.x, 0f, vector.y);        
-        if (skillLevel >= 0f && skillLevel <= 24f)
+        if (skillLevel >= 0f && skillLevel < 25f)
           skillRoll = 0;
-        else if (skillLevel >= 25f && skillLevel <= 49f)
+        else if (skillLevel >= 25f && skillLevel < 50f)
           skillRoll = 1;
-        else if (skillLevel >= 50f && skillLevel <= 74f)
+        else if (skillLevel >= 50f && skillLevel < 75f)
           skillRoll = 2;
-        else if (skillLevel >= 75f && skillLevel <= 99f)
+        else if (skillLevel >= 75f && skillLevel < 100f)
           skillRoll = 3;
         else if (skillLevel >= 100f)
           skillRoll = 4;
-        switch (skillRoll)
+        switch (m_enableRareDrops ? skillRoll : 0)
         {
           case 0://outside margins necessitates no roll
             m_enableRareDrops = false;break;

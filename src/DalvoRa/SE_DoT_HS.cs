@@ -79,10 +79,10 @@ namespace DalvoRa
     private HitData.DamageTypes GetDamage(int itemQuality)
     {
       if (itemQuality <= 1) itemQuality = 1;
-      var fPointBlankDamage = m_damagePerTick;
-      fPointBlankDamage.Add(m_tickDamagePerLevel, itemQuality);
-      fPointBlankDamage.Modify(1f + m_damageModifier);
-      return fPointBlankDamage;
+      var damage = m_damagePerTick;
+      damage.Add(m_tickDamagePerLevel, itemQuality);
+      damage.Modify(1f + m_damageModifier);
+      return damage;
     }
 
     public override bool CanAdd(Character character)
@@ -97,16 +97,15 @@ namespace DalvoRa
         if (m_enableLogging) Debug.Log("Effect blocked");
         return false;
       }
-      if ((bool)(string.IsNullOrEmpty(m_immunityStatusEffect) ? false : character.GetSEMan().HaveStatusEffect(m_immunityStatusEffect)))
+      if (!string.IsNullOrEmpty(m_immunityStatusEffect) && character.GetSEMan().HaveStatusEffect(m_immunityStatusEffect))
       {
-        var fPlayer = character as Player;
-        if ((bool)fPlayer && !string.IsNullOrEmpty(m_immunitymessage)) character.Message(MessageHud.MessageType.Center, m_immunitymessage);
+        if ((character as Player) && !string.IsNullOrEmpty(m_immunitymessage)) character.Message(MessageHud.MessageType.Center, m_immunitymessage);
         if (m_enableLogging) Debug.Log("Character is immune due to having effect: " + m_immunityStatusEffect);
         return false;
       }
       m_hitRoll = UnityEngine.Random.Range(1, 101);
       if (m_enableLogging) Debug.Log("Hit Roll = " + m_hitRoll);
-      if (m_hitChance != 0 && m_hitRoll > (double) m_hitChance)
+      if (m_hitChance != 0 && m_hitRoll > m_hitChance)
       {
         if (m_enableLogging) Debug.Log("Hit Roll failed with a roll of: " + m_hitRoll);
         return false;
@@ -119,8 +118,7 @@ namespace DalvoRa
       base.Setup(character);
       if (m_levelDamageModifier != 0.0 && !m_useAttackerLevel)
       {
-        var fPlayer = character as Player;
-        if ((bool)fPlayer)
+        if (character as Player)
         {
           m_skillLevel = character.GetSkillLevel(m_damageModifierSkill);
           m_itemLevel = Mathf.RoundToInt(m_skillLevel / 4f);
@@ -165,10 +163,10 @@ namespace DalvoRa
       if(m_timer > m_tickInterval)
       {
         m_timer = 0f;
-        var fPointBlankDamage = new HitData();
-        fPointBlankDamage.m_point = (Vector3) m_character.GetCenterPoint();
-        fPointBlankDamage.m_damage = GetDamage();
-        m_character.ApplyDamage(fPointBlankDamage, true, true);
+        var hitData = new HitData();
+        hitData.m_point = m_character.GetCenterPoint();
+        hitData.m_damage = GetDamage();
+        m_character.ApplyDamage(hitData, true, true);
       }
     }
 

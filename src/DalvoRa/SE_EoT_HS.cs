@@ -152,16 +152,16 @@ namespace DalvoRa
 
     public override string GetTooltipString()
     {
-      var StringBuilder = new StringBuilder(256);
-      if (m_tooltip.Length > 0) StringBuilder.AppendFormat("{0}\n", m_tooltip);
-      if (m_characterLevel != 0) StringBuilder.AppendFormat("<color=#8dccff>  $se_characterlevel_ah:</color> <color=orange>{0}</color>\n", m_characterLevel.ToString("F2"));
-      if (m_skillLevel != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_characterskilllevel_ah:</color> <color=orange>{0}</color>\n", m_skillLevel.ToString("F2"));
-      if (totalDuration != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=orange>{0}s</color>\n", totalDuration.ToString("F2"));
-      if (interval != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=orange>{0}s</color>\n", interval.ToString("F2"));
-      if (totalStatAmount != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_eitr:</color> <color=#40fe53>{0}</color>\n", totalStatAmount.ToString("F2"));
-      if (tickHP != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_eitr_ah:</color> <color=#40fe53>{0}</color>\n", tickHP.ToString("F2"));
-      if (cooldown != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_cooldown_ah:</color> <color=orange>{0}s</color>\n", cooldown.ToString("F2"));
-      return StringBuilder.ToString();
+      var stringBuilder = new StringBuilder(256);
+      if (m_tooltip.Length > 0) stringBuilder.AppendFormat("{0}\n", m_tooltip);
+      if (m_characterLevel != 0) stringBuilder.AppendFormat("<color=#8dccff>  $se_characterlevel_ah:</color> <color=orange>{0}</color>\n", m_characterLevel.ToString("F2"));
+      if (m_skillLevel != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_characterskilllevel_ah:</color> <color=orange>{0}</color>\n", m_skillLevel.ToString("F2"));
+      if (totalDuration != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=orange>{0}s</color>\n", totalDuration.ToString("F2"));
+      if (interval != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=orange>{0}s</color>\n", interval.ToString("F2"));
+      if (totalStatAmount != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_eitr:</color> <color=#40fe53>{0}</color>\n", totalStatAmount.ToString("F2"));
+      if (tickHP != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_eitr_ah:</color> <color=#40fe53>{0}</color>\n", tickHP.ToString("F2"));
+      if (cooldown != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_cooldown_ah:</color> <color=orange>{0}s</color>\n", cooldown.ToString("F2"));
+      return stringBuilder.ToString();
     }
   }
 }

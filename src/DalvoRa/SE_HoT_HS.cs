@@ -148,14 +148,14 @@ namespace DalvoRa
 
     public override string GetTooltipString()
     {
-      var StringBuilder = new StringBuilder(256);
-      if (m_tooltip.Length > 0) StringBuilder.AppendFormat("{0}\n", m_tooltip);
-      if (m_duration != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=orange>{0}s</color>\n", m_duration.ToString("F2"));
-      if (m_amount != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_health:</color> <color=#40fe53>{0}</color>\n", m_amount.ToString("F2"));
-      if (m_amountPerLevel != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_healthperlevel_ah:</color> <color=#40fe53>{0}</color>\n", m_amountPerLevel.ToString("F2"));
-      if (m_amountPerSkillLevel != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_healthperskilllevel_ah:</color> <color=#40fe53>{0}</color>\n", m_amountPerSkillLevel.ToString("F2"));
-      if (interval != 0.0) StringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=orange>{0}s</color>\n", interval.ToString("F2"));
-      return StringBuilder.ToString();
+      var stringBuilder = new StringBuilder(256);
+      if (m_tooltip.Length > 0) stringBuilder.AppendFormat("{0}\n", m_tooltip);
+      if (m_duration != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_duration_ah:</color> <color=orange>{0}s</color>\n", m_duration.ToString("F2"));
+      if (m_amount != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_health:</color> <color=#40fe53>{0}</color>\n", m_amount.ToString("F2"));
+      if (m_amountPerLevel != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_healthperlevel_ah:</color> <color=#40fe53>{0}</color>\n", m_amountPerLevel.ToString("F2"));
+      if (m_amountPerSkillLevel != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_healthperskilllevel_ah:</color> <color=#40fe53>{0}</color>\n", m_amountPerSkillLevel.ToString("F2"));
+      if (interval != 0.0) stringBuilder.AppendFormat("<color=#8dccff>  $se_tickinterval_ah:</color> <color=orange>{0}s</color>\n", interval.ToString("F2"));
+      return stringBuilder.ToString();
     }
   }
 }

@@ -27,21 +27,18 @@ namespace DalvoRa
 			// apply to character
 			if (m_character)
 			{
-				var character = m_character;
-				var name = m_bossStatusEffect.name;
+				bool seApplied = m_character.GetSEMan().HaveStatusEffect(m_bossStatusEffect.name);
 
-				bool seApplied = character.GetSEMan().HaveStatusEffect(name.ToString());
-
-				var tBefore = character.GetHealthPercentage();
-				var maxHealth = character.GetMaxHealth();
+				var healthPercentageBefore = m_character.GetHealthPercentage();
+				var maxHealth = m_character.GetMaxHealth();
 
 				if (!seApplied)
 				{
 					m_statusEffectHash = m_bossStatusEffect.name.GetStableHashCode();
-					character.GetSEMan().AddStatusEffect(m_statusEffectHash);
+					m_character.GetSEMan().AddStatusEffect(m_statusEffectHash);
 
-					if (tBefore <= 1f) {
-						character.Heal(maxHealth);
+					if (healthPercentageBefore <= 1f) {
+						m_character.Heal(maxHealth);
 					}
 				}
 			}

@@ -1118,8 +1118,8 @@ namespace DalvoRa
                                         {
                                             // Add character timed destruction
                                             m_character.gameObject.AddComponent(typeof(CharacterTimedDestruction));
-                                            m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_timeoutMin = 60f;
-                                            m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_timeoutMax = 60f;
+                                            m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_timeoutMin = fEndCounter;
+                                            m_character.gameObject.GetComponent<CharacterTimedDestruction>().m_timeoutMax = fEndCounter;
                                             m_character.gameObject.GetComponent<CharacterTimedDestruction>().Trigger();
                                         }
                                     }

@@ -504,11 +504,11 @@ internal static class Program
     private static void Diving()
     {
         Title("SE_Diving_HS (DalvoRa and Assembly_Cynerel)");
-        foreach (var jalvito in new[] { false, true })
+        foreach (var assemblyCynerel in new[] { false, true })
         {
             World.Create();
             var camera = Camera.main.GetComponent<GameCamera>();
-            StatusEffect dive = jalvito
+            StatusEffect dive = assemblyCynerel
                 ? World.Register<Assembly_Cynerel.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = 0.5f; })
                 : World.Register<DalvoRa.SE_Diving_HS>("SE_Diving", se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; se.m_dropSpeed = 2f; se.m_sinkDamageModifier = 0.5f; });
             Console.WriteLine($"{dive.GetType().FullName}:");
@@ -525,7 +525,7 @@ internal static class Program
             player.GetSEMan().ModifyFallDamage(10f, ref fall);
             player.GetSEMan().ModifyWalkVelocity(ref velocity);
             Console.WriteLine($"  fall damage 10 -> {fall}, sinking velocity -5 -> {velocity.y}");
-            if (jalvito)
+            if (assemblyCynerel)
             {
                 var fish = World.Spawn<Humanoid>("Serpent");
                 player.m_canSwim = true;

@@ -73,9 +73,7 @@ namespace Assembly_Cynerel
         public override void Setup(Character character)
         {
             base.Setup(character);
-            Player player = m_character as Player;
-
-            if ((bool) player)
+            if (m_character as Player)
             {
                 if(m_useDiveSkillLevel)
                 {
@@ -112,9 +110,7 @@ namespace Assembly_Cynerel
                 this.diveTimer += dt;
                 if (this.diveTimer >= this.diveTime)
                 {
-                    Player player = m_character as Player;
-
-                    if ((bool) player)
+                    if (m_character as Player)
                     {
                         Player.m_localPlayer.m_canSwim = true;
                         Camera.main.GetComponent<GameCamera>().m_minWaterDistance = 0.3f;
@@ -131,9 +127,7 @@ namespace Assembly_Cynerel
                     this.diveTimer = 0f;
                     this.onSurface = false;
                     this.surfaceTimer = 0f;
-                    Player player = m_character as Player;
-
-                    if ((bool) player)
+                    if (m_character as Player)
                     {
                         Player.m_localPlayer.m_canSwim = false;
                         Camera.main.GetComponent<GameCamera>().m_minWaterDistance = this.m_waterDistance;
@@ -144,9 +138,7 @@ namespace Assembly_Cynerel
 
         public override void Stop()
         {
-            Player player = m_character as Player;
-
-            if ((bool) player)
+            if (m_character as Player)
             {
                 Player.m_localPlayer.m_canSwim = true;
                 Camera.main.GetComponent<GameCamera>().m_minWaterDistance = 0.3f;
@@ -192,17 +184,17 @@ namespace Assembly_Cynerel
         {
             StringBuilder stringBuilder = new StringBuilder(256);
             if (this.m_tooltip.Length > 0)
-                stringBuilder.AppendFormat("{0}\n", (object)this.m_tooltip);
+                stringBuilder.AppendFormat("{0}\n", this.m_tooltip);
             if (this.m_diveDuration != 0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_diveduration_ah:</color> <color=orange>{0}m</color>\n", (object)(this.m_diveDuration/60).ToString());
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_diveduration_ah:</color> <color=orange>{0}m</color>\n", (this.m_diveDuration/60).ToString());
             if (this.m_surfaceDuration != 0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_surfaceduration_ah:</color> <color=orange>{0}m</color>\n", (object)(this.m_surfaceDuration/60).ToString());
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_surfaceduration_ah:</color> <color=orange>{0}m</color>\n", (this.m_surfaceDuration/60).ToString());
             if (this.m_sinkDamageModifier != 1.0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_divedamage_ah:</color> <color=orange>{0}%</color>\n", (object)((this.m_sinkDamageModifier - 1f) * 100f).ToString("+0;-0"));
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_divedamage_ah:</color> <color=orange>{0}%</color>\n", ((this.m_sinkDamageModifier - 1f) * 100f).ToString("+0;-0"));
             if (this.m_dropSpeed != 0.0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $se_limitdivespeed_ah:</color> <color=orange>{0}m/s</color>\n", (object)this.m_dropSpeed.ToString("0"));
+                stringBuilder.AppendFormat("<color=#8dccff>  $se_limitdivespeed_ah:</color> <color=orange>{0}m/s</color>\n", this.m_dropSpeed.ToString("0"));
             if (this.m_movementSpeedModifier != 0.0)
-                stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=orange>{0}%</color>\n", (object)(this.m_movementSpeedModifier * 100f).ToString("+0;-0"));
+                stringBuilder.AppendFormat("<color=#8dccff>  $item_movement_modifier:</color> <color=orange>{0}%</color>\n", (this.m_movementSpeedModifier * 100f).ToString("+0;-0"));
             return stringBuilder.ToString();
         }
     }

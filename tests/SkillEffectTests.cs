@@ -246,7 +246,7 @@ public class SkillEffectTests
     }
 
     [Fact]
-    public void JalvitoDivingDivesThePlayerButLeavesThemAloneWhenACreatureDives()
+    public void AssemblyCynerelDivingDivesThePlayerButLeavesThemAloneWhenACreatureDives()
     {
         var dive = Dive<Assembly_Cynerel.SE_Diving_HS>(se => { se.m_ttl = 100f; se.m_diveDuration = 30f; se.m_surfaceDuration = 10f; });
         var serpent = World.Spawn<Humanoid>("Serpent");

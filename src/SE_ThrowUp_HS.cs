@@ -37,11 +37,11 @@ namespace Assembly_Cynerel
         {
             if (itemQuality <= 1) itemQuality = 1;
 
-            var text = m_damagePerTick;
-            text.Add(m_tickDamagePerLevel, itemQuality);
-            text.Modify(m_damageModifier);
+            var damage = m_damagePerTick;
+            damage.Add(m_tickDamagePerLevel, itemQuality);
+            damage.Modify(m_damageModifier);
 
-            return text;
+            return damage;
         }
 
         public override void UpdateStatusEffect(float dt)
@@ -58,10 +58,10 @@ namespace Assembly_Cynerel
                     m_pukeEffects.Create(m_character.transform.position, m_character.transform.rotation, null, 1f, -1);
                 }
 
-                var damage = new HitData();
-                damage.m_point = m_character.GetCenterPoint();
-                damage.m_damage = GetDamage();
-                m_character.ApplyDamage(damage, true, true);
+                var hitData = new HitData();
+                hitData.m_point = m_character.GetCenterPoint();
+                hitData.m_damage = GetDamage();
+                m_character.ApplyDamage(hitData, true, true);
             }
         }
     }

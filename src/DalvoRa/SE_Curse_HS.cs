@@ -248,8 +248,8 @@ public class SE_Curse_HS : StatusEffect
                     spawnPoint = spawnLoc + new Vector3(circle.x, 0f, circle.y);
                     if (m_snapToTerrain)
                     {
-                        ZoneSystem.instance.GetSolidHeight(spawnPoint, out var num, m_getSolidHeightMargin);
-                        spawnPoint.y = num;
+                        ZoneSystem.instance.GetSolidHeight(spawnPoint, out var height, m_getSolidHeightMargin);
+                        spawnPoint.y = height;
                     }
                     spawnPoint.y += m_groundOffset;
 

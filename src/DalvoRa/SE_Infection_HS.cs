@@ -164,7 +164,7 @@ namespace DalvoRa
             m_attacker = attacker;
             if (m_attackersSkillLevel <= 0f)
             {
-                if ((bool)(attacker as Player) && m_attackersSkill != SkillType.None)
+                if ((attacker as Player) && m_attackersSkill != SkillType.None)
                 {
                     m_attackersSkillLevel = attacker.GetSkillLevel(m_attackersSkill);
                     if (m_enableLogging)
@@ -260,22 +260,22 @@ namespace DalvoRa
             }
         }
 
-        public override void ModifyEitrRegen(ref float staminaRegen)
+        public override void ModifyEitrRegen(ref float eitrRegen)
         {
             if (m_eitrRegenMultiplier > 1f)
             {
-                staminaRegen += m_eitrRegenMultiplier - 1f;
+                eitrRegen += m_eitrRegenMultiplier - 1f;
                 if (m_enableLogging)
                 {
-                    Debug.Log("Stamina Regen Modifier = " + staminaRegen);
+                    Debug.Log("Stamina Regen Modifier = " + eitrRegen);
                 }
             }
             else
             {
-                staminaRegen *= m_eitrRegenMultiplier;
+                eitrRegen *= m_eitrRegenMultiplier;
                 if (m_enableLogging)
                 {
-                    Debug.Log("Stamina Regen Modifier = " + staminaRegen);
+                    Debug.Log("Stamina Regen Modifier = " + eitrRegen);
                 }
             }
         }

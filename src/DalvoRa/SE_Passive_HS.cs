@@ -66,7 +66,7 @@ namespace DalvoRa
     public bool m_enableLogging;
     
     // Property Variables
-    private Player isPlayer;
+    private Player player;
     private float regenTimer;
     private int bonusHitRoll;
     private string hiddenEffectName;
@@ -121,7 +121,7 @@ namespace DalvoRa
     public override void Setup(Character character)
     {
       base.Setup(character);
-      isPlayer = character as Player;
+      player = character as Player;
     }
     //Handles EffectRegen, BonusEffect
     public override void UpdateStatusEffect(float dt)

@@ -120,9 +120,9 @@ namespace DalvoRa
           m_materialDropChance = (int)Mathf.Floor(skillLevel);
         }
         itemHitRoll = Random.Range(1, 101);
-        Vector3 position = ((Component)m_character).transform.position;
-        Vector2 vector = Random.insideUnitCircle * m_dropSpawnRadius;
-        spawnPoint = position + new Vector3(vector.x, 0f, vector.y);        
+        Vector3 position = m_character.transform.position;
+        Vector2 circle = Random.insideUnitCircle * m_dropSpawnRadius;
+        spawnPoint = position + new Vector3(circle.x, 0f, circle.y);        
         if (skillLevel >= 0f && skillLevel < 25f)
           skillRoll = 0;
         else if (skillLevel >= 25f && skillLevel < 50f)
@@ -140,22 +140,22 @@ namespace DalvoRa
           case 1:
             chosenList = m_uncommonDropList;
             selector = Random.Range(0, uncommonItemsArrayLength);
-            objectToSpawn = ((Component)chosenList[selector]).gameObject;
+            objectToSpawn = chosenList[selector].gameObject;
             break;
           case 2:
             chosenList = m_rareDropList;
             selector = Random.Range(0, rareItemsArrayLength);
-            objectToSpawn = ((Component)chosenList[selector]).gameObject;
+            objectToSpawn = chosenList[selector].gameObject;
             break;
           case 3:
             chosenList = m_epicDropList;
             selector = Random.Range(0, epicItemsArrayLength);
-            objectToSpawn = ((Component)chosenList[selector]).gameObject;
+            objectToSpawn = chosenList[selector].gameObject;
             break;
           case 4:
             chosenList = m_legendaryDropList;
             selector = Random.Range(0, legendaryItemsArrayLength);
-            objectToSpawn = ((Component)chosenList[selector]).gameObject;
+            objectToSpawn = chosenList[selector].gameObject;
             break;
         }
       }
@@ -181,13 +181,13 @@ namespace DalvoRa
           // Boon Apply FX
           if (m_boonFX != null)
           {
-            m_boonFX.Create(((Component)m_character).transform.position, ((Component)m_character).transform.rotation, (Transform)null, 1f, -1);
+            m_boonFX.Create(m_character.transform.position, m_character.transform.rotation, null, 1f, -1);
           }
         }
         // Drop Material Item FX
         if (m_enableRareDrops && itemHitRoll <= m_materialDropChance)
         {
-          Object.Instantiate<GameObject>(objectToSpawn, spawnPoint, Quaternion.identity);
+          Object.Instantiate(objectToSpawn, spawnPoint, Quaternion.identity);
           if (!string.IsNullOrEmpty(m_dropSpawnMessage))
           {
             rareItemName = chosenList[selector].m_itemData.m_shared.m_name.ToString();
@@ -195,7 +195,7 @@ namespace DalvoRa
           }
           if (m_dropSpawnEffects != null)
           {
-            m_dropSpawnEffects.Create(((Component)m_character).transform.position, ((Component)m_character).transform.rotation, (Transform)null, 1f, -1);
+            m_dropSpawnEffects.Create(m_character.transform.position, m_character.transform.rotation, null, 1f, -1);
           }
         }
       }

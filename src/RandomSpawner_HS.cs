@@ -45,33 +45,30 @@ namespace Assembly_Cynerel
         {
             if (m_nview.IsValid() && m_nview.IsOwner())
             {
-                string text = "RandomSpawner_HS_" + gameObject.name;
-                if (!m_nview.GetZDO().GetBool(text))
+                string spawnedKey = "RandomSpawner_HS_" + gameObject.name;
+                if (!m_nview.GetZDO().GetBool(spawnedKey))
                 {
                     selecter = UnityEngine.Random.Range(0, randomArrayLength);
                     m_prefab = m_prefabList[selecter];
 
-                    GameObject gameObject = UnityEngine.Object.Instantiate(m_prefab, base.transform.position, base.transform.rotation);
+                    GameObject spawned = UnityEngine.Object.Instantiate(m_prefab, base.transform.position, base.transform.rotation);
 
-                    BaseAI component2 = gameObject.GetComponent<BaseAI>();
-                    if (component2 != null && m_setPatrolSpawnPoint)
+                    BaseAI baseAI = spawned.GetComponent<BaseAI>();
+                    if (baseAI != null && m_setPatrolSpawnPoint)
                     {
-                        component2.SetPatrolPoint();
+                        baseAI.SetPatrolPoint();
                     }
 
 
-                    int minLevel = m_minLevel;
-                    int maxLevel = m_maxLevel;
-                    float levelupChance = m_levelupChance;
-                    if (maxLevel > 1)
+                    if (m_maxLevel > 1)
                     {
-                        Character component = gameObject.GetComponent<Character>();
-                        if ((bool)component)
+                        Character character = spawned.GetComponent<Character>();
+                        if (character)
                         {
-                            int i = minLevel;
-                            for (; i < maxLevel; i++)
+                            int i = m_minLevel;
+                            for (; i < m_maxLevel; i++)
                             {
-                                if (UnityEngine.Random.Range(0f, 100f) > levelupChance)
+                                if (UnityEngine.Random.Range(0f, 100f) > m_levelupChance)
                                 {
                                     break;
                                 }
@@ -79,19 +76,19 @@ namespace Assembly_Cynerel
 
                             if (i > 1)
                             {
-                                component.SetLevel(i);
+                                character.SetLevel(i);
                             }
                         }
                         else
                         {
-                            ItemDrop component3 = gameObject.GetComponent<ItemDrop>();
+                            ItemDrop itemDrop = spawned.GetComponent<ItemDrop>();
 
-                            if ((bool)component3)
+                            if (itemDrop)
                             {
-                                int j = minLevel;
-                                for (; j < maxLevel; j++)
+                                int j = m_minLevel;
+                                for (; j < m_maxLevel; j++)
                                 {
-                                    if (UnityEngine.Random.Range(0f, 100f) > levelupChance)
+                                    if (UnityEngine.Random.Range(0f, 100f) > m_levelupChance)
                                     {
                                         break;
                                     }
@@ -99,13 +96,13 @@ namespace Assembly_Cynerel
 
                                 if (j > 1)
                                 {
-                                    component3.SetQuality(j);
+                                    itemDrop.SetQuality(j);
                                 }
                             }
                         }
                     }
 
-                    m_nview.GetZDO().Set(text, true);
+                    m_nview.GetZDO().Set(spawnedKey, true);
                 }
                 CancelInvoke("DoSpawn");
             }
